@@ -1,0 +1,4 @@
+namespace Teltaren.Sudoku
+{
+    internal delegate bool ApplySettings(string name, string data);
+}

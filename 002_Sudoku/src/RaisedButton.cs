@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+
+class RaisedButton: ImageButton
+{
+	public RaisedButton()
+	{
+		drawBorder = true;
+	}
+}
