@@ -3337,7 +3337,7 @@ static class Game
 
 	static void CreateGetGame()
 	{
-		if (!Sudoku.TestTrialPeriod())
+		if (!SudokuApp.TestTrialPeriod())
 		{
 			return;
 		}
@@ -4037,7 +4037,7 @@ static class Game
 			}
 			SolveDigits(false);
 		}
-		if (!isContinue && !Sudoku.TestTrialPeriod())
+		if (!isContinue && !SudokuApp.TestTrialPeriod())
 		{
 			return;
 		}

@@ -419,9 +419,9 @@ internal class NewGamesHolder : TabsHolder {
 		cellsPatterns.SetPatternsText();
 	}
 	public void SetPatternsText(FillPage fillPage) { 
-		if((fillPage & FillPage.GroupPattern) != 0) { groupPatterns.SetPatternsText(); }
-		if((fillPage & FillPage.CountPattern) != 0) { countPatterns.SetPatternsText(); }
-		if((fillPage & FillPage.PreciseCell) != 0) { cellsPatterns.SetPatternsText(); }
+		if((fillPage & FillPage.PGroup) != 0) { groupPatterns.SetPatternsText(); }
+		if((fillPage & FillPage.PCount) != 0) { countPatterns.SetPatternsText(); }
+		if((fillPage & FillPage.PCells) != 0) { cellsPatterns.SetPatternsText(); }
 	}
 	public void PatternCountChanged(GamePattern pattern) {
 		if(pattern is CellsPattern) cellsPatterns.SetPatternText(pattern);

@@ -94,7 +94,7 @@ internal class Program
 			}
 			catch {}
 		}
-		if (!Sudoku.TestTrialPeriod())
+		if (!SudokuApp.TestTrialPeriod())
 			return false;
 		timer.Interval = 900000; //15 minutes
 		timer.Tick += new EventHandler(Timer_Tick);

@@ -4,7 +4,6 @@ using System.Resources;
 
 
 using System.Xml.Serialization;
-using Common;
 
 using System.Drawing;
 using System.Collections;

@@ -87,7 +87,7 @@ class Caption : DrawnPanel
 
     TabStop = false;
 
-    int h = this.Fonts.GetFont("Arial", 8F, FontStyle.Bold).Height + 4;
+    int h = Fonts.GetFont("Arial", 8F, FontStyle.Bold).Height + 4;
 
     if (withCheck)
     {
@@ -162,7 +162,7 @@ class Caption : DrawnPanel
 
     if (AppSettings.InCaptionName)
     {
-      font = this.Fonts.GetFont("Arial", 8F, FontStyle.Bold);
+      font = Fonts.GetFont("Arial", 8F, FontStyle.Bold);
       base.PaintContent(grfx);
     }
 
@@ -173,7 +173,7 @@ class Caption : DrawnPanel
       format.Alignment = StringAlignment.Far;
       rectangle.Width -= (check != null) ? check.Width : 2;
 
-      grfx.DrawString(n.ToString(), this.Fonts.GetFont("Arial", 8F),
+      grfx.DrawString(n.ToString(), Fonts.GetFont("Arial", 8F),
         (maxCount >= 0 && n > maxCount) ? Brushes.Red : Brushes.Black,
         rectangle, format);
     }
@@ -937,9 +937,9 @@ class TimerControl : BaseControl
       format.Alignment = StringAlignment.Center;
       format.LineAlignment = StringAlignment.Center;
 
-      Font font = this.Fonts.GetFont("TimerBaseFont", "Arial", 10F);
+      Font font = Fonts.GetFont("TimerBaseFont", "Arial", 10F);
       
-      font = this.Fonts.GetFont(font.Name, Convert.ToSingle(Math.Round(0.68f *
+      font = Fonts.GetFont(font.Name, Convert.ToSingle(Math.Round(0.68f *
         font.Size * rect.Height / font.Height, 2)), font.Style);
 
       rect.Inflate(-1, -1);

@@ -215,7 +215,7 @@ internal static class PrintDigits
     if(gameItem==null || grfx==null) return;
 
     gameItem.GetDigits(gd.digits);
-    if(gameItem.StartBy!=GameStart.None)
+    if(gameItem.StartBy!=0)
       {
       if(showProposed && (gameItem is PlayedGame))
         ((PlayedGame)gameItem).GetProposed(gd.proposed);
@@ -339,7 +339,7 @@ internal static class PrintDigits
   //-----------------------------------------------------------------------------------
   static void PrintDocument_PrintPage(object sender, PrintPageEventArgs ea)
     {
-    if(!doPreview && !Sudoku.TestTrialPeriod()) return;
+    if(!doPreview && !SudokuApp.TestTrialPeriod()) return;
 
     if(ea==null || ea.Graphics==null) return;
 
@@ -502,7 +502,7 @@ internal static class PrintDigits
   //-----------------------------------------------------------------------------------
   static bool PrintToImage(string fileName)
     {
-    if(!Sudoku.TestTrialPeriod()) return false;
+    if(!SudokuApp.TestTrialPeriod()) return false;
 
     Bitmap bitmap = null;
     Graphics grfx = null;

@@ -6,7 +6,7 @@ using System.Security.Permissions;
 using System.Threading;
 using Microsoft.Win32;
 
-internal class Sudoku : Program
+internal class SudokuApp : Program
 {
     [STAThread]
     public static void Main(string[] args) 
@@ -88,4 +88,4 @@ internal class Sudoku : Program
         return true;
     }
     
-} // Sudoku
+} // SudokuApp

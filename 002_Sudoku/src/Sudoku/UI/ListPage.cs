@@ -5,7 +5,6 @@ namespace Sudoku.Forms {
     using System.Drawing;
     using System.Windows.Forms;
     //------------------------ Список ------------------------
-    delegate void NamedEvent(string name);
     abstract class ListPage : GamePage {
         protected Caption plus;
         protected Splitter splitter;

@@ -55,7 +55,7 @@ internal class HelpAbout : EscapeForm
     int width = size.Width;
     int height = size.Height;
 
-    ControlCollection cs = Controls;
+    Control.ControlCollection cs = Controls;
     Control ctGroup = cs[2];
     Control ctInfo = cs[0];
     Control ctText = cs[1];
@@ -73,7 +73,7 @@ internal class HelpAbout : EscapeForm
   //-----------------------------------------------------------------------------------
   public void ApplyLanguage()
     {
-    ControlCollection cs = Controls;
+    Control.ControlCollection cs = Controls;
     TextBox helpText = (TextBox)cs[1];
     AboutGroup aboutGroup = (AboutGroup)cs[0];
     HelpButtons helpButtons = (HelpButtons)cs[2];

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using AT.Drawing;
 using AT.Windows;
 using W = AT.Windows.Forms;
 using D = System.Drawing;

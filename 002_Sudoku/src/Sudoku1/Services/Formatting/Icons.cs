@@ -14,7 +14,7 @@ namespace Sudoku
 			{
 				name = "GetGame";
 			}
-			return new Icon(typeof(Sudoku), name);
+			return new Icon(typeof(SudokuApp), name);
 		}
 	}
 }

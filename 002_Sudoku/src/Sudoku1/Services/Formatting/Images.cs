@@ -9,7 +9,7 @@ namespace Sudoku
 		public static Bitmap GetBitmap(string name)
 		{
 			string fileName = Common.GetAssociated(imageNames, name);
-			return new Bitmap(typeof(Sudoku), fileName != null ? fileName : name);
+			return new Bitmap(typeof(SudokuApp), fileName != null ? fileName : name);
 		}
 	}
 }
