@@ -851,7 +851,7 @@ static class Game
 			case "GameBack": DigitsHolder.CanGradient = conf.ColoredCell = !conf.ColoredCell; break;
 			case "FontMode": DigitsHolder.SystemSmoothing = conf.SystemSmoothing = !conf.SystemSmoothing; break;
 			case "ForItems":
-				Process.Start(Common.IsNone ? Paths.UsersFilesPath : Paths.PrivateDataPath); break;
+				Program.Open(Common.IsNone ? Paths.UsersFilesPath : Paths.PrivateDataPath); break;
 			case "SetItems":
 				conf.CommonItems = Common.AskFor("UseItems");
 				if (conf.CommonItems != AppSettings.CommonItems &&
@@ -3467,7 +3467,7 @@ static class Game
 		}
 		else
 		{
-			Process.Start(Common.IsControl ? appPath : Path.GetDirectoryName(Paths.PreferencesPath));
+			Program.Open(Common.IsControl ? appPath : Path.GetDirectoryName(Paths.PreferencesPath));
 		}
 	}
 

@@ -216,7 +216,7 @@ internal class Program
 				lang = "English";
 				break;
 		}
-		Process.Start(string.Format(GetLink(0) + "?Lang={0}&Name={1}", lang, kind == 0? "Sudoku" : "Registration"));
+		Open(string.Format(GetLink(0) + "?Lang={0}&Name={1}", lang, kind == 0? "Sudoku" : "Registration"));
 	}
 	public static void MailIn(string address)
 	{
@@ -225,7 +225,19 @@ internal class Program
 		}
 		if (!address.StartsWith("mailto:"))
 			address = "mailto:" + address;
-		Process.Start(address);
+		Open(address);
+	}
+	// Opens a link, a mail address or a folder; Mono on Linux hands it to xdg-open.
+	public static void Open(string target)
+	{
+		try
+		{
+			Process.Start(target);
+		}
+		catch (System.ComponentModel.Win32Exception)
+		{
+			Process.Start("xdg-open", '"' + target + '"');
+		}
 	}
 	private static string GetLink(int kind)
 	{
