@@ -31,6 +31,7 @@ public class SolverTests
 		var list = new DigitList();
 		list.Add(new DigitSet(first));
 		list.Add(new DigitSet(second));
+		list.Add(new DigitSet(Grids.Parse(Grids.Solution.Replace('3', 'x').Replace('4', '3').Replace('x', '4')))); // differs from the set
 		Sudoku.GameFinder.listDigit = list;
 
 		var digits = Grids.Parse(Grids.Puzzle.Replace('1', '0').Replace('2', '0'));
