@@ -21,6 +21,7 @@ abstract class SelfButton: Button
 		}
 	}
 	protected bool enabled = true;
+	public new int ImageIndex; // Mono's Button forgets an ImageIndex without an ImageList
 
 
 	public SelfButton()
