@@ -26,8 +26,10 @@ public class ControlsTests
 		{
 			((Button)buttons.GetControl("New")).PerformClick();
 			var prevent = (LabelCheck)checks.Controls["Prevent"];
+			bool was = prevent.Checked;
 			prevent.PerformClick();
 			Assert.Equal(new[] { "New", "Prevent" }, names);
+			Assert.NotEqual(was, prevent.Checked);
 
 			bool check = !prevent.Checked;
 			checks.SetChecked("Prevent", check);

@@ -58,7 +58,8 @@ class LabelCheck: RadioButton
 	}
 	protected override void OnClick(EventArgs ea)
 	{
-		Checked = !Checked;
+		if (Type.GetType("Mono.Runtime") == null) // Mono's RadioButton switches it itself
+			Checked = !Checked;
 		base.OnClick(ea);
 	}
     protected override void OnPaint(PaintEventArgs pea)
