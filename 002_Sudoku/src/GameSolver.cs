@@ -157,6 +157,7 @@ namespace Sudoku
 
 		public bool IsDigitsValid(byte[,] digits)
 		{
+			wrongSet = false;
 			for (int line = 0; line < 9; line++)
 			{
 				GetInLine(line, digits);
