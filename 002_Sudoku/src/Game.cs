@@ -4857,6 +4857,10 @@ static class Game
 				ClearShowSolving();
 			}
 		}
+		else
+		{
+			solveForSave = false;
+		}
 	}
 
 	static void ClearShowSolving()
