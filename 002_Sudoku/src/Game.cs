@@ -3240,11 +3240,11 @@ static class Game
 				startSet.Player = playedGame.Player;
 				gameIsSaved = listPlayed.AddItem(playedGame);
 				gameIsReplaced = !gameIsSaved;
-				if (gameIsSaved)
-					GameFinder.BuildPlayedList();
 				SaveTimes(startSet, now);
 				SaveTimes(playedGame, now);
 				SaveTimes(gamePlayer, now);
+				if (gameIsSaved)
+					GameFinder.BuildPlayedList();
 
 				playerChanged = true;
 				playedAdded = true;
