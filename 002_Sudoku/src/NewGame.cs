@@ -42,6 +42,7 @@ internal class NewGameForm : BaseGameForm {
 	}
 	public override bool GetNextGame() {
 		if(HasSeveral) { oneFrom.SelectedIndex++; return true; }
+		prevGame = emptyGame;
 		return GenerateGame();
 	}
 	public override void InitControls() {
