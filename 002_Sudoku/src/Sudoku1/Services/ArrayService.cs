@@ -49,7 +49,7 @@ namespace Sudoku
 			return true;
 		}
 
-		// Cells with a bit outside the mask (the player's digits) count as empty.
+		// Cells with a bit outside the mask (the player's digits) count as empty; each digit of the second stands in the first.
 		public static bool Equals(byte[,] first, byte[,] second, int mask)
 		{
 			for (int line = 0; line < 9; line++)
@@ -58,7 +58,7 @@ namespace Sudoku
 					int a = first[line, column], b = second[line, column];
 					if ((a & ~mask) != 0) a = 0;
 					if ((b & ~mask) != 0) b = 0;
-					if (a != b)
+					if (b != 0 && a != b)
 						return false;
 				}
 			return true;
