@@ -155,6 +155,8 @@ public class NewGameTests
 		var any = Teltaren.Sudoku.GameLevel.Count;
 		Assert.Equal(17, GameBase.GetLevelCount(any, 0));
 		Assert.Equal(54, GameBase.GetLevelCount(any, 1));
+		Assert.Equal(24, GameBase.GetLevelCount(Teltaren.Sudoku.GameLevel.Advanced, 0)); // the puzzle's 30 givens
+		Assert.Equal(31, GameBase.GetLevelCount(Teltaren.Sudoku.GameLevel.Advanced, 1));
 		int next = 17;
 		for (int i = 4; i >= 0; i--)
 		{
