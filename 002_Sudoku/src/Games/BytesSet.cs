@@ -72,7 +72,7 @@ class DigitSet: BytesSet, IComparable {
 			for (int i = 0; i < 8; i++)
 				for (int j = 0; j < 8; j += 2) bytes[i * 4 + j / 2] = (byte)
 					((value[i, j] & 15) | (value[i, j + 1] << 4));
-			ArrayService.Copy(value, digits = new byte[9, 9]);
+			digits = null;
 		}
 	}
 	public void GetDigits(byte[,] digits) { ArrayService.Copy(Digits, digits); }
