@@ -25,6 +25,8 @@ public class NewGameTests
 		Sudoku.GameFinder.listCells = Game.CellsList;
 		Sudoku.GameFinder.listPlayed = Game.PlayedList;
 		Sudoku.GameFinder.ExceptList = null;
+		foreach (string mixed in new[] { "listMixed", "listDynam" }) // the generator's mixed grids of earlier lists
+			((System.Collections.ArrayList)typeof(GameGenerator).GetField(mixed, Static).GetValue(null)).Clear();
 		if (Game.GameDigits == null)
 			Set("gameDigits", new GameDigits(true));
 		var player = new GamePlayer("Ann", "");
@@ -147,6 +149,21 @@ public class NewGameTests
 		Sudoku.GameFinder.BuildPlayedList();
 		Assert.True(Sudoku.GameFinder.IsPlayed(set, false));
 		Assert.True(DateTime.Now - Sudoku.GameFinder.LastPlayed(set, player, true) < TimeSpan.FromDays(1)); // a second one today does not
+	}
+
+	[Fact]
+	public void AGridKeptAtTheFinishGivesGamesWithAllTheirGivens()
+	{
+		var player = JoinLists();
+		var played = Finish(new StartSet(Grids.Parse(Grids.Puzzle)), player);
+		Game.SaveDigits(played.Digits); // the finished grid, its written digits marked
+		var kept = ((DigitSet)Game.DigitList.Get(0)).Digits;
+		Assert.Equal(Grids.Parse(Grids.Solution), kept);
+		var digits = new byte[9, 9];
+		new CellsPattern(Grids.Parse(Transposed)).MaskDigits(kept, digits); // as the generator builds a game
+		var game = new StartSet(digits);
+		Assert.Equal(30, game.StartBy);
+		Assert.Equal(0, game.Written);
 	}
 
 	[Fact]
