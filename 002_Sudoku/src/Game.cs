@@ -4573,7 +4573,9 @@ static class Game
 				mainForm.Activate();
 				if (AppSettings.CommonItems)
 				{
+					loadLists = false; // the question's own loop is idle too: no lists before the answer
 					conf.CommonItems = Common.AskFor("UseItems");
+					loadLists = true;
 				}
 			}
 			LoadLists();
