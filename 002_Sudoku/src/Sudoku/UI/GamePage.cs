@@ -22,6 +22,7 @@ namespace Sudoku.Forms {
                 DockPadding.Bottom = 2;
             }
             ForeColor = SystemColors.WindowText;
+            CreateHandle(); // Mono: before the lists' handles (AfterFill measures them), so they stay in the page
         }
         protected bool ThisPage(Control control) {
             if (control != null) {

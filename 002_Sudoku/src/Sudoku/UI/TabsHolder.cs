@@ -49,6 +49,7 @@ namespace Sudoku.Forms {
         public TabsHolder() {
             HotTrack = true;
             ItemSize = new Size(0, FontHeight + 9);
+            CreateHandle(); // Mono: a page whose handle comes before its TabControl's stays outside the form
         }
         protected override void OnSelectedIndexChanged(EventArgs ea) {
             base.OnSelectedIndexChanged(ea);
