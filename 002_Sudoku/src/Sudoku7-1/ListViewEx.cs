@@ -281,7 +281,7 @@ internal class ListViewEx : ListView
                     {
                         index--;
                     }
-                    SelectedIndex = index;
+                    BeginInvoke((MethodInvoker)delegate { SelectedIndex = index; }); // Mono asks IsInputKey twice a key: the next item is not deleted too
                 }
                 return true;
             }
