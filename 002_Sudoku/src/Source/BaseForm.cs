@@ -226,7 +226,7 @@ abstract class BaseForm : Form
 				key = Keys.NumPad5;
 			bool ctrl = (mod & Keys.Control) != 0;
 			bool arrow = key >= Keys.Left && key <= Keys.Down;
-			bool move = key >= Keys.Home && key <= Keys.PageDown;
+			bool move = key >= Keys.PageUp && key <= Keys.Home;
 			if (ctrl && (key >= Keys.NumPad1 && key <= Keys.NumPad9))
 			{	Common.MoveInScreen(this, (ScreenPosition)Enum.ToObject(typeof(ScreenPosition), (int)key-(int)Keys.NumPad1+1));
 				return true;
