@@ -92,10 +92,10 @@ class BrushedForm : CapturedForm
 		textureColor = Color.Empty;
 	}
 
-	/// <summary>Children with the form's colour show the texture through.</summary>
+	/// <summary>Children with the form's colour show the texture or the gradient through.</summary>
 	public void InitBackground()
 	{
-		Common.SetTransparent(this, ControlBack, IsTextured);
+		Common.SetTransparent(this, ControlBack, IsTextured || CanGradient && canGradient);
 	}
 
 	/// <summary>The base colour: the texture's average colour, or the system back.</summary>
