@@ -3446,10 +3446,10 @@ static class Game
 		string appPath = Paths.ApplicationPath;
 		if (Common.IsNone)
 		{
-			string exePath = Path.Combine(Path.GetDirectoryName(appPath), "AppSettings\\AppSettings.exe");
+			string exePath = Path.Combine(Path.GetDirectoryName(appPath), "AppSettings/AppSettings.exe");
 			if (!File.Exists(exePath))
 			{
-				exePath = Path.Combine(appPath, "AppSettings\\AppSettings.exe");
+				exePath = Path.Combine(appPath, "AppSettings/AppSettings.exe");
 			}
 			if (!File.Exists(exePath))
 			{
