@@ -172,7 +172,9 @@ internal static class PrintDigits
     CreatePreviewDialog();
     PreviewDialog PV = previewDialog;
 
+    PrintController controller = printDocument.PrintController;
     bool doIt = PV.ShowDialog(form) == DialogResult.OK;
+    printDocument.PrintController = controller; // Mono: the preview leaves its own controller
     if(PV.Size!=PV.MinimumSize && !Common.IsShift)
       {
       Config cfg = Config.GetConfig();
@@ -425,9 +427,14 @@ internal static class PrintDigits
     PrinterSettings PS = printerSettings;
 
     // Find clip of printer!
-    Graphics grfx = PS.CreateMeasurementGraphics();
-    Rectangle clip = Rectangle.Round(grfx.VisibleClipBounds);
-    grfx.Dispose();
+    Rectangle clip;
+    try
+      {
+      Graphics grfx = PS.CreateMeasurementGraphics();
+      clip = Rectangle.Round(grfx.VisibleClipBounds);
+      grfx.Dispose();
+      }
+    catch(NotImplementedException) { clip = pageSettings.Bounds; } // Mono: no measurement graphics
 
     if(!printingBounds.IsEmpty && setValues)
       {
