@@ -20,8 +20,8 @@ public class ControlsTests
 		var form = Shown(buttons);
 		checks.Parent = form;
 		var names = new List<string>();
-		NamedEvent listener = name => names.Add(name);
-		ControlSet.Click += listener;
+		NamedEvent others = ControlSet.Click; // only this test listens
+		ControlSet.Click = name => names.Add(name);
 		try
 		{
 			((Button)buttons.GetControl("New")).PerformClick();
@@ -38,7 +38,7 @@ public class ControlsTests
 		}
 		finally
 		{
-			ControlSet.Click -= listener;
+			ControlSet.Click = others;
 			form.Dispose();
 		}
 	}

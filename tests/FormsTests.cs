@@ -58,6 +58,7 @@ public class FormsTests
 	[Fact]
 	public void EscapeClosesADialogThatCanBeShownAgain()
 	{
+		Program.IsClosing = false;
 		var form = new Escape();
 		int hidden = 0;
 		form.VisibleChanged += delegate { if (!form.Visible) hidden++; };
