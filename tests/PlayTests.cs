@@ -48,8 +48,8 @@ public class PlayTests
 	// with the puzzle's givens and a game in play.
 	static GameDigits Play(string puzzle = Grids.Puzzle)
 	{
-		// The main form is only asked for its active control: made without its constructor, which registers
-		// window messages through User32, a stand-in that the runner's shadow copy leaves behind.
+		// The main form is only asked for its active control: made without its constructor, which would
+		// make it Program.MainForm, the form whose colours every other test's controls fall back to.
 		var form = (MainForm)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainForm));
 		GC.SuppressFinalize(form);
 		var timerButtons = new TimerButtons();
