@@ -175,7 +175,12 @@ public class ListsTests
 
 		form.SelectedTabIndex = 0;
 		List(form, 0).SelectedObject = set34;
+		grid.SetCellSize(20);
+		grid.CreateControl();
+		bool whole = false;
+		grid.Invalidated += (sender, ea) => whole |= ea.InvalidRect.Size == grid.ClientSize;
 		Press(form, "Select");
+		Assert.True(whole); // drawn whole, not only the cells of the current digit
 		Assert.Equal(Grids.Text(set34.Digits), Grids.Text(grid.digits));
 		Assert.Equal(set34, Get("startSet"));
 		Assert.Equal(0, grid.undo.Count);

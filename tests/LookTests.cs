@@ -176,12 +176,15 @@ public class LookTests : IDisposable
 		form.Dispose();
 	}
 
-	// S17: the form's menu switches the gradient (children of the form's colour show it through),
-	// F2 the tips; the buttons menu the bold font and the hiding of disabled buttons.
+	// S17: the form's menu switches the gradient (children of the form's colour show it through)
+	// and its light corner, F2 the tips; the buttons menu the bold font and the hiding of disabled buttons.
 	[Fact]
 	public void TheMenusSwitchGradientTipsAndButtons()
 	{
 		MainForm form = Window();
+		Call("NewControlsLayout");
+		Get<Control>("infoLine").Text = Get<Control>("statLine").Text = ""; // as the start leaves them, not null
+		form.Show();
 		Call("SetupContextMenu", form);
 		Call("SetupBacksMenu", form);
 		Call("SetMainFormBack");
@@ -200,6 +203,11 @@ public class LookTests : IDisposable
 		if (gradient)
 			Item(form.ContextMenu, "Gradient").PerformClick();
 		BrushedForm.CanGradient = canGradient;
+		bool repainted = false;
+		form.Invalidated += delegate { repainted = true; };
+		Item(form.ContextMenu, "LightTop").PerformClick(); // Light left - top repaints the form
+		Assert.True(repainted);
+		Item(form.ContextMenu, "LightTop").PerformClick();
 
 		bool tips = conf.ShowToolTips;
 		Item(form.ContextMenu, "ToolTips").PerformClick();

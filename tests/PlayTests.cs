@@ -222,6 +222,35 @@ public class PlayTests
 		Assert.Equal(played, Text(grid));
 	}
 
+	// Under S6 and S3: a move taken back repaints its cell when its digit is the current one,
+	// and Empty takes the proposals away before it repaints the grid.
+	[Fact]
+	public void AnUndoneCellAndEmptiedProposalsAreRepainted()
+	{
+		GameDigits grid = Play();
+		const int cell = 20;
+		grid.SetCellSize(cell);
+		var form = new BrushedForm(); // a form of the game, whose colours it paints with
+		grid.Parent = form;
+		form.Show();
+		var repainted = new System.Collections.Generic.List<System.Drawing.Rectangle>();
+		bool proposalsRepainted = false;
+		grid.Invalidated += (sender, ea) => { repainted.Add(ea.InvalidRect); proposalsRepainted |= grid.HasProposed; };
+		grid.ProcessKey(Keys.D4);
+		DigitsHolder.SetCurrent(4);
+		repainted.Clear();
+		Assert.True(Key(Keys.Control | Keys.Z));
+		Assert.Contains(repainted, rect => rect.Contains(2 * cell + cell / 2, cell / 2));
+
+		grid.ProcessKey(Keys.Shift | Keys.D4);
+		Assert.True(grid.HasProposed);
+		proposalsRepainted = false;
+		Call("Empty");
+		Assert.False(grid.HasProposed);
+		Assert.False(proposalsRepainted);
+		form.Dispose();
+	}
+
 	// S9: the timer button pauses the game, hides the grid and stops the time, and resumes it;
 	// Ctrl+T hides the seconds and Ctrl+Shift+T switches the timer's mode.
 	[Fact]

@@ -356,7 +356,7 @@ static class Game
 			foreach (string curArg in args)
 			{
 				string tmpArg = curArg.ToLower();
-				if (tmpArg.StartsWith("/") || tmpArg.StartsWith("-"))
+				if ((tmpArg.StartsWith("/") || tmpArg.StartsWith("-")) && (tmpArg.IndexOf("n:") == 1 || tmpArg.IndexOf("p:") == 1))
 				{
 					switch (tmpArg.Substring(1, 2))
 					{
@@ -3919,6 +3919,7 @@ static class Game
 			DigitsHolder.CanProcess = false;
 			GameState = GameState.Prepared;
 			gameDigits.RefreshGame();
+			gameDigits.RefreshAll();
 			timerButtons.Clear(true);
 			timerButtons.Time = lastTime;
 			ClearShowSolving();

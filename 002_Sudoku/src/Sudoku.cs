@@ -342,8 +342,7 @@ internal class GameDigits : DigitsHolder {
         int current = DigitsHolder.GetCurrent();
         if (current == (prev & 0x0f) || current == digit)
             SetSelected(current);
-        else
-            RefreshCell(line, column);
+        RefreshCell(line, column);
         SetDigitsCounts();
         IEnumerator enu = DigitsHolder.outsideDigits.GetEnumerator();
         while (enu.MoveNext()) {
@@ -908,8 +907,8 @@ internal class GameDigits : DigitsHolder {
     }
 
     public void ClearGame(bool fullClear) {
-        ClearCells();
         ClearAllProposed(false);
+        ClearCells();
         IEnumerator enu = DigitsHolder.outsideDigits.GetEnumerator();
         while (enu.MoveNext())
             ((OutsideDigits)enu.Current).ClearCells();

@@ -110,6 +110,7 @@ class BrushedForm : CapturedForm
 		}
 		BackColor = color.IsEmpty ? SystemBack : color;
 		InitBackground();
+		Invalidate(true);
 	}
 
 	protected override void OnPaintBackground(PaintEventArgs pea)
