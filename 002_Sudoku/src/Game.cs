@@ -4766,7 +4766,7 @@ static class Game
 				return;
 			}
 		}
-		if (mainForm.ContainsFocus)
+		if (mainForm.ContainsFocus && Form.ActiveForm != null) // Mono: ContainsFocus stays true when another program takes the focus
 		{
 			bool gameIsFinished = IsFinished;
 			bool canUndo = gameDigits.CanUndo;
