@@ -333,9 +333,9 @@ public class ListsTests
 		string players = Write(folder, "players.sud", new PlayerList { bob });
 
 		var data = new DataObject(DataFormats.FileDrop, new[] { games, players });
-		var over = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+		var over = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
 		Call("MainForm_DragOver", null, over);
-		Assert.Equal(DragDropEffects.Move, over.Effect);
+		Assert.Equal(DragDropEffects.Copy, over.Effect); // Mono takes a drop from another program only with Copy, all it offers
 		Call("MainForm_DragDrop", null, new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.Move));
 
 		Assert.Equal("Imported 2 items", Info);

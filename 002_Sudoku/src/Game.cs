@@ -1350,7 +1350,7 @@ static class Game
 			if ((Common.IsImageFile(name) && files.Length == 1) ||
 				Common.IsItemsFile(name) || Directory.Exists(name))
 			{
-				dea.Effect = DragDropEffects.Move;
+				dea.Effect = Type.GetType("Mono.Runtime") == null ? DragDropEffects.Move : DragDropEffects.Copy; // Mono's X11 drop takes only an effect the source offers: Copy
 			}
 		}
 	}
