@@ -528,7 +528,7 @@ internal static class PrintDigits
       GetAndPrintDigits(game, grfx);
 
       #region Save or Copy -----------------------------------------------------------
-      if(fileName==null) { undone = Common.SetToClipboard(bitmap); return undone; }
+      if(fileName==null) { undone = Common.SetToClipboard(bitmap); bitmap = null; return undone; } // Mono: the clipboard keeps the bitmap, rendered when asked
 
       System.Drawing.Imaging.ImageFormat stye = 
                             System.Drawing.Imaging.ImageFormat.Png;
