@@ -449,6 +449,20 @@ public class LookTests : IDisposable
 		Environment.SetEnvironmentVariable("BROWSER", browser);
 	}
 
+	// S22: in the print preview Up zooms in from the page fitted to the window (Mono's Zoom reads 0 there), Shift+P prints.
+	[Fact]
+	public void PreviewKeysZoomAndShiftPPrints()
+	{
+		var preview = new PreviewDialog();
+		MethodInfo key = typeof(PreviewDialog).GetMethod("ProcessKey", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.True((bool)key.Invoke(preview, new object[] { Keys.Up }));
+		Assert.False(preview.previewControl.AutoZoom);
+		Assert.True(preview.previewControl.Zoom > 0);
+		Assert.True((bool)key.Invoke(preview, new object[] { Keys.Shift | Keys.P }));
+		Assert.Equal(DialogResult.OK, preview.DialogResult);
+		preview.Dispose();
+	}
+
 	// S23: Help/About shows the version, the quick help from the resources and the links.
 	[Fact]
 	public void HelpAboutShowsTheQuickHelpAndItsLinks()

@@ -132,11 +132,11 @@ class PreviewDialog : BaseForm {
 		Keys key = keyData & Keys.KeyCode, modifiers = keyData & Keys.Modifiers;
 		if((modifiers & Keys.Alt) == 0) {
 			PrintPreviewControl control = previewControl;
-			bool ctrl = (modifiers & Keys.Control) != 0, shift = (modifiers & Keys.Control) != 0;
+			bool ctrl = (modifiers & Keys.Control) != 0, shift = (modifiers & Keys.Shift) != 0;
 			// Zoom buttons.
 			if(key >= Keys.Left && key <= Keys.Down || key == Keys.Add || key == Keys.Subtract) {
 				int sign = key == Keys.Add || key == Keys.Up || key == Keys.Right ? 1 : -1;
-				double zoom = control.Zoom;
+				double zoom = control.Zoom > 0 ? control.Zoom : 0.3; // Mono: Zoom reads 0 while AutoZoom is on (.NET starts at 0.3)
 				if(control.AutoZoom) {
 					startZoom = zoom;
 					control.AutoZoom = false;
