@@ -28,6 +28,8 @@ class PreviewDialog : BaseForm {
 
 		previewControl.Dock = DockStyle.Fill;
 		previewControl.Parent = this;
+		if(Type.GetType("Mono.Runtime") != null) // Mono: the status dialog of the preview keeps the keys after it hides
+			previewControl.LostFocus += delegate { BeginInvoke((MethodInvoker)delegate { if(!ContainsFocus) previewControl.Focus(); }); };
 
 		panelButtons.Parent = this;
 		panelButtons.Dock = DockStyle.Top;
