@@ -346,6 +346,8 @@ internal static class PrintDigits
     if(ea==null || ea.Graphics==null) return;
 
     Graphics grfx = ea.Graphics;
+    bool inPoints = !doPreview && Type.GetType("Mono.Runtime")!=null; // Mono: libgdiplus places text on the printed page in points, lines in 1/100 inch
+    if(inPoints) { grfx.PageUnit = GraphicsUnit.Point; grfx.ScaleTransform(0.72f, 0.72f); }
 
     ea.HasMorePages = false;
     printingBounds = ea.PageBounds;
@@ -410,6 +412,7 @@ internal static class PrintDigits
       for(k=0; k<count; k++)
         {
         grfx.ResetTransform();
+        if(inPoints) grfx.ScaleTransform(0.72f, 0.72f);
         grfx.TranslateTransform(printingBounds.X, printingBounds.Y);
         row = k/cols;
         col = k%cols;
