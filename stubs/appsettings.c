@@ -7,8 +7,9 @@
  * "_ProcessAll", <name> being the file's name before ".exe.config"), so that
  * Game.ProcessSettings applies the value at once. Mono's WinForms on X11 takes a posted
  * message as a ClientMessage "_SWF_PostMessageAtom" holding the window, the message, wParam
- * and lParam; a form's handle there is the client window inside its top-level window: every
- * such window of the display is sent them, and the windows that do not know them pass them by. Built with user32.c, whose RegisterWindowMessage numbers
+ * and lParam; a form's handle there is the client window inside its top-level window, which a
+ * window manager puts into its own frame: every window below the root's children, at any depth, is
+ * sent them, and the windows that do not know them pass them by. Built with user32.c, whose RegisterWindowMessage numbers
  * the names in the order they are registered, as SettingsForm does.
  */
 #include <stdio.h>
@@ -37,6 +38,29 @@ static void post_message(Window w, long msg, long wParam, long lParam)
 	XSendEvent(dpy, w, False, 0, &ev);
 }
 
+/* Hands key and value to each window inside w, at any depth. */
+static void post_inside(Window w, const int *ids, const char *key, const char *value)
+{
+	Window root, parent, *forms;
+	unsigned int inner, j;
+	int n;
+
+	if (!XQueryTree(dpy, w, &root, &parent, &forms, &inner))
+		return;
+	for (j = 0; j < inner; j++)
+	{
+		post_message(forms[j], ids[1], strlen(key), strlen(value));
+		for (n = 0; key[n]; n++)
+			post_message(forms[j], ids[2], 0, (unsigned char)key[n]);
+		for (n = 0; value[n]; n++)
+			post_message(forms[j], ids[3], 0, (unsigned char)value[n]);
+		post_message(forms[j], ids[4], 0, 0);
+		post_inside(forms[j], ids, key, value);
+	}
+	if (forms)
+		XFree(forms);
+}
+
 /* The text between name=" and the next quote, copied into out. */
 static int attribute(const char *tag, const char *name, char *out, int size)
 {
@@ -54,11 +78,11 @@ static int attribute(const char *tag, const char *name, char *out, int size)
 int main(int argc, char **argv)
 {
 	char base[256], names[5][300], key[256], value[1024], *text, *p, *end;
-	int ids[5], i, n;
+	int ids[5], i;
 	const char *parts[5] = { "_DefinePost", "_SendValues", "_DefineName", "_SetupValue", "_ProcessAll" };
-	unsigned int count, inner, j;
+	unsigned int count;
 	long size;
-	Window root, parent, *tops, *forms;
+	Window root, parent, *tops;
 	FILE *f;
 
 	if (argc < 2 || !(f = fopen(argv[1], "rb")))
@@ -100,21 +124,7 @@ int main(int argc, char **argv)
 		if (attribute(p, "key", key, sizeof key) && attribute(p, "value", value, sizeof value))
 		{
 			for (i = 0; i < (int)count; i++)
-			{
-				if (!XQueryTree(dpy, tops[i], &root, &parent, &forms, &inner))
-					continue;
-				for (j = 0; j < inner; j++)
-				{
-					post_message(forms[j], ids[1], strlen(key), strlen(value));
-					for (n = 0; key[n]; n++)
-						post_message(forms[j], ids[2], 0, (unsigned char)key[n]);
-					for (n = 0; value[n]; n++)
-						post_message(forms[j], ids[3], 0, (unsigned char)value[n]);
-					post_message(forms[j], ids[4], 0, 0);
-				}
-				if (forms)
-					XFree(forms);
-			}
+				post_inside(tops[i], ids, key, value);
 			printf("AppSettings: %s = %s\n", key, value);
 		}
 		p = close + 1;
