@@ -183,7 +183,7 @@ public class LookTests : IDisposable
 	{
 		MainForm form = Window();
 		Call("NewControlsLayout");
-		Get<Control>("infoLine").Text = Get<Control>("statLine").Text = ""; // as the start leaves them, not null
+		Get<Control>("infoLine").Text = Get<Control>("statLine").Text = ""; // Mono makes no window for a null Text
 		form.Show();
 		Call("SetupContextMenu", form);
 		Call("SetupBacksMenu", form);
