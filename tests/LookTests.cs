@@ -457,15 +457,38 @@ public class LookTests : IDisposable
 		Environment.SetEnvironmentVariable("BROWSER", browser);
 	}
 
-	// S22: in the print preview Up zooms in from the page fitted to the window (Mono's Zoom reads 0 there), Shift+P prints.
+	// S22: a paper saved while there was a printer does not stop the start when there is none (as here, with no print queue).
+	[Fact]
+	public void ASavedPaperWithoutAPrinterStillMakesThePrintDocument()
+	{
+		Config cfg = Config.GetConfig();
+		string paper = cfg.PaperName;
+		cfg.PaperName = "A4";
+		typeof(PrintDigits).GetField("printDocument", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(PrintDigits).GetMethod("CreatePrintDocument", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		cfg.PaperName = paper;
+		Assert.Equal(new PrinterSettings().IsValid, PrintDigits.CanPrint);
+	}
+
+	// S22: in the print preview the first Up zooms in from the page as Mono fits it to the window, Down goes back to it
+	// and the next Up starts from it again (Mono's Zoom reads 0, then the zoom left over), Shift+P prints.
 	[Fact]
 	public void PreviewKeysZoomAndShiftPPrints()
 	{
 		var preview = new PreviewDialog();
+		PrintPreviewControl control = preview.previewControl;
+		// an A4 page as Mono's preview makes and lays it out in a 1600x1200 screen (it needs a printer for that)
+		BindingFlags inner = BindingFlags.Instance | BindingFlags.NonPublic;
+		typeof(PrintPreviewControl).GetField("page_infos", inner).SetValue(control, new[] { new PreviewPageInfo(new Bitmap(827, 1169), new Size(827, 1169)) });
+		typeof(PrintPreviewControl).GetField("image_size", inner).SetValue(control, new Size(392, 554));
 		MethodInfo key = typeof(PreviewDialog).GetMethod("ProcessKey", BindingFlags.Instance | BindingFlags.NonPublic);
 		Assert.True((bool)key.Invoke(preview, new object[] { Keys.Up }));
-		Assert.False(preview.previewControl.AutoZoom);
-		Assert.True(preview.previewControl.Zoom > 0);
+		Assert.False(control.AutoZoom);
+		Assert.Equal(392 / 827.0 * 1.2, control.Zoom, 6);
+		key.Invoke(preview, new object[] { Keys.Down });
+		Assert.True(control.AutoZoom);
+		key.Invoke(preview, new object[] { Keys.Up });
+		Assert.Equal(392 / 827.0 * 1.2, control.Zoom, 6);
 		Assert.True((bool)key.Invoke(preview, new object[] { Keys.Shift | Keys.P }));
 		Assert.Equal(DialogResult.OK, preview.DialogResult);
 		preview.Dispose();

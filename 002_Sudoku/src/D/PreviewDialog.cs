@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Drawing.Printing;
+using System.Reflection;
 using System.Windows.Forms;
 
 class PreviewDialog : BaseForm {
@@ -138,7 +140,11 @@ class PreviewDialog : BaseForm {
 			// Zoom buttons.
 			if(key >= Keys.Left && key <= Keys.Down || key == Keys.Add || key == Keys.Subtract) {
 				int sign = key == Keys.Add || key == Keys.Up || key == Keys.Right ? 1 : -1;
-				double zoom = control.Zoom > 0 ? control.Zoom : 0.3; // Mono: Zoom reads 0 while AutoZoom is on (.NET starts at 0.3)
+				double zoom = control.Zoom;
+				if(control.AutoZoom && Type.GetType("Mono.Runtime") != null) { // Mono: Zoom does not read the fitted zoom, the page's image is shown at image_size
+					BindingFlags inner = BindingFlags.Instance | BindingFlags.NonPublic;
+					zoom = ((Size)typeof(PrintPreviewControl).GetField("image_size", inner).GetValue(control)).Width / (double)((PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", inner).GetValue(control))[0].Image.Width;
+				}
 				if(control.AutoZoom) {
 					startZoom = zoom;
 					control.AutoZoom = false;

@@ -100,7 +100,7 @@ internal static class PrintDigits
       pageSettings = PD.DefaultPageSettings;
       printerSettings = PD.PrinterSettings;
       Config cfg = Config.GetConfig();
-      if(!Common.IsEmpty(cfg.PaperName))
+      if(!Common.IsEmpty(cfg.PaperName) && printerSettings.IsValid) // Mono: the page settings throw while the printer is not there
         {
         pageSettings.Landscape = cfg.Landscape;
         foreach(PaperSize size in printerSettings.PaperSizes)
