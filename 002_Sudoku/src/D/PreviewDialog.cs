@@ -141,11 +141,11 @@ class PreviewDialog : BaseForm {
 			if(key >= Keys.Left && key <= Keys.Down || key == Keys.Add || key == Keys.Subtract) {
 				int sign = key == Keys.Add || key == Keys.Up || key == Keys.Right ? 1 : -1;
 				double zoom = control.Zoom;
-				if(control.AutoZoom && Type.GetType("Mono.Runtime") != null) { // Mono: Zoom does not read the fitted zoom, the page's image is shown at image_size
-					BindingFlags inner = BindingFlags.Instance | BindingFlags.NonPublic;
-					zoom = ((Size)typeof(PrintPreviewControl).GetField("image_size", inner).GetValue(control)).Width / (double)((PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", inner).GetValue(control))[0].Image.Width;
-				}
 				if(control.AutoZoom) {
+					if(Type.GetType("Mono.Runtime") != null) { // Mono: Zoom does not read the fitted zoom, the page's image is shown at image_size
+						BindingFlags inner = BindingFlags.Instance | BindingFlags.NonPublic;
+						zoom = ((Size)typeof(PrintPreviewControl).GetField("image_size", inner).GetValue(control)).Width / (double)((PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", inner).GetValue(control))[0].Image.Width;
+					}
 					startZoom = zoom;
 					control.AutoZoom = false;
 				}
