@@ -43,6 +43,20 @@ public class ControlsTests
 		}
 	}
 
+	// The New dialog's panel of several games: the previous and next buttons go round, also with one game
+	[Fact]
+	public void ThePanelOfSeveralGamesGoesRound()
+	{
+		var panel = new OneFromPanel { ItemsCount = 3 };
+		panel.SetToPrev();
+		Assert.Equal(2, panel.SelectedIndex);
+		panel.SetToNext();
+		Assert.Equal(0, panel.SelectedIndex);
+		panel.ItemsCount = 1;
+		panel.SetToNext();
+		Assert.Equal(0, panel.SelectedIndex);
+	}
+
 	[Fact]
 	public void ARenamedButtonIsFoundByItsNewNameAndLabel()
 	{

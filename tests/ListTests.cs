@@ -46,6 +46,11 @@ public class ListTests
 		readPlayed.GetProposed(readProposed);
 		Assert.Equal(0x35, readProposed[4, 7]);
 		Assert.Equal(played.Guid, readPlayed.Guid);
+		var moved = Grids.Parse(Grids.Puzzle);
+		moved[0, 2] = 0x14;
+		played.SetDigits(moved, proposed); // the play saved again after a move
+		readPlayed = (PlayedGame)WrittenAndRead(new PlayedList { played }).Get(0);
+		Assert.Equal(0x14, readPlayed.Digits[0, 2]);
 
 		var player = new GamePlayer("Ann", "secret");
 		player.AddFinish(2, TimeSpan.FromMinutes(5));
@@ -55,6 +60,12 @@ public class ListTests
 		Assert.Equal(player.DateSet, readPlayer.DateSet);
 		Assert.Equal(1, readPlayer.TotalWinned);
 		Assert.Equal(DateTime.MinValue, readPlayer.DateLast);
+
+		// Players with no games are sorted by the date they were set up
+		var bob = new GamePlayer("Bob", null);
+		var carl = new GamePlayer("Carl", null);
+		Assert.Equal(-Math.Sign(bob.CompareTo(carl)), Math.Sign(carl.CompareTo(bob)));
+		Assert.Equal(0, bob.CompareTo(bob));
 	}
 
 	[Fact]

@@ -163,6 +163,16 @@ public class ListsTests
 		Assert.Equal(1, List(form, 1).Items.Count);
 		Assert.Equal(0, outside);
 
+		foreach (ListViewItem item in List(form, 0).Items)
+			item.Checked = true;
+		form.ClearNextGame();
+		Assert.True(form.GetNextGame() && form.GetNextGame()); // the checked games, one by one
+		Assert.NotNull(form.SelectedGame);
+		Assert.False(form.GetNextGame()); // then the dialog is shown
+		foreach (ListViewItem item in List(form, 0).Items)
+			item.Checked = false;
+		form.ClearNextGame();
+
 		form.SelectedTabIndex = 1;
 		Press(form, "Select");
 		Assert.Equal(GameState.Prepared, State);
@@ -252,6 +262,21 @@ public class ListsTests
 		Assert.True(patterns.ProcessKey(Keys.Control | Keys.Delete));
 		Assert.False(Game.CellsList.Contains(pattern));
 		page.Dispose();
+
+		// Of two patterns the one after the deleted is chosen; Space with none chosen does nothing
+		Game.CellsList.Add(pattern);
+		Game.CellsList.Add(new CellsPattern(Grids.Parse(Grids.Puzzle)));
+		page = new CellsPatternPage();
+		page.FillData();
+		patterns = page.Controls.OfType<PatternList>().Single();
+		patterns.SelectedIndex = 0;
+		int selected = 0;
+		patterns.ItemSelected += delegate { selected++; };
+		Assert.True(patterns.ProcessKey(Keys.Control | Keys.Delete));
+		Assert.Equal(1, selected);
+		patterns.UnselectControl();
+		Assert.False(patterns.ProcessKey(Keys.Space));
+		page.Dispose();
 	}
 
 	// S13: Ctrl+Insert copies the game's ID; Ctrl+F in a list finds the game by it (InputForm),
@@ -312,12 +337,11 @@ public class ListsTests
 	}
 
 	// A list file as the next start reads it; Game writes its lists on pool threads (after the former file is
-	// kept as *.bak), so the file is read once it is there.
+	// kept as *.bak) and waits for them.
 	static T Read<T>(string path) where T : ItemList, new()
 	{
 		var list = new T();
-		for (int wait = 0; wait < 50 && list.Count == 0; wait++, System.Threading.Thread.Sleep(100))
-			Call("LoadList", Activator.CreateInstance(game.GetNestedType("Pair", BindingFlags.NonPublic), path, list));
+		Call("LoadList", Activator.CreateInstance(game.GetNestedType("Pair", BindingFlags.NonPublic), path, list));
 		return list;
 	}
 
@@ -489,6 +513,7 @@ public class ListsTests
 		string folder = Folder();
 		var set30 = new StartSet(Grids.Parse(Grids.Puzzle));
 		Game.GamesList.Add(set30);
+		Write(folder, "UsrGamesList.sud", new GamesList { Set34() }); // the former file, kept as *.bak
 		Config conf = Config.GetConfig();
 		conf.Player = ann.Guid;
 		conf.GameLocation = new System.Drawing.Point(376, 328);
@@ -514,6 +539,15 @@ public class ListsTests
 		Assert.Equal(1, conf.GetGameTabIndex);
 		Assert.Equal(set30, Read<GamesList>(Paths.UsrGamesList).Get(0));
 		Assert.Equal("Ann", ((GamePlayer)Read<PlayerList>(Paths.PlayerList).Get(0)).Name);
+
+		// A list that cannot be written while another holds the lists keeps its file
+		var rwLock = (System.Threading.ReaderWriterLock)Get("rwLock");
+		rwLock.AcquireWriterLock(-1);
+		Game.GamesList.Add(Set34());
+		Call("SaveList", Paths.UsrGamesList, Game.GamesList);
+		Call("WaitSaveLoad");
+		rwLock.ReleaseWriterLock();
+		Assert.Equal(set30, Read<GamesList>(Paths.UsrGamesList).Get(0));
 		Directory.Delete(folder, true);
 	}
 
@@ -546,5 +580,23 @@ public class ListsTests
 		Assert.Contains("Use common for all users items", said);
 		Assert.False(Config.GetConfig().CommonItems);
 		Assert.StartsWith(Paths.UserAppDataPath, Paths.PlayerList);
+
+		// A shared folder that cannot be made (here even by root) leaves the items in the user's own folder
+		var paths = typeof(Paths).GetFields().ToDictionary(field => field, field => field.GetValue(null));
+		string commonPath = AppSettings.CommonPath;
+		AppSettings.CommonItems = true;
+		AppSettings.CommonPath = "/sys/Sudoku items";
+		try
+		{
+			typeof(Paths).TypeInitializer.Invoke(null, null); // the start
+			Assert.False(AppSettings.CommonItems);
+		}
+		finally
+		{
+			AppSettings.CommonItems = common;
+			AppSettings.CommonPath = commonPath;
+			foreach (var field in paths)
+				field.Key.SetValue(null, field.Value);
+		}
 	}
 }

@@ -227,6 +227,15 @@ public class LookTests : IDisposable
 		Assert.Equal(!hide, conf.HideDisabledButtons);
 		click(new MenuItemEx("HideThem", null, Shortcut.None), EventArgs.Empty);
 		Assert.Equal(hide, conf.HideDisabledButtons);
+
+		// An item of a form's main menu is drawn in the form's colours too
+		var menu = new MainMenu();
+		MenuItemEx top = MenuItemEx.Add(menu, "Game", null, Shortcut.None, true);
+		using (var menuForm = new Form { Menu = menu })
+		using (var bitmap = new Bitmap(80, 20))
+		using (Graphics grfx = Graphics.FromImage(bitmap))
+			typeof(MenuItemEx).GetMethod("OnDrawItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(top,
+				new object[] { new DrawItemEventArgs(grfx, form.Font, new Rectangle(0, 0, 80, 20), 0, DrawItemState.None) });
 	}
 
 	static string Picture(Color color)
@@ -368,6 +377,7 @@ public class LookTests : IDisposable
 		player.Close();
 		Assert.False(player.IsOpen);
 		Assert.False(player.PlaySound(Sound(40)));
+		Assert.False(player.PlaySound(Path.Combine(Path.GetTempPath(), "none.wav"))); // a sound file not there
 	}
 
 	[DllImport("User32.dll")]

@@ -223,7 +223,8 @@ public class PlayTests
 	}
 
 	// Under S6 and S3: a move taken back repaints its cell when its digit is the current one,
-	// and Empty takes the proposals away before it repaints the grid.
+	// and Empty takes the proposals away before it repaints the grid; under S4 another current digit
+	// repaints the cells of the former one, also in the current cell's line.
 	[Fact]
 	public void AnUndoneCellAndEmptiedProposalsAreRepainted()
 	{
@@ -241,6 +242,11 @@ public class PlayTests
 		repainted.Clear();
 		Assert.True(Key(Keys.Control | Keys.Z));
 		Assert.Contains(repainted, rect => rect.Contains(2 * cell + cell / 2, cell / 2));
+
+		DigitsHolder.SetCurrent(5);
+		repainted.Clear();
+		DigitsHolder.SetCurrent(7);
+		Assert.Contains(repainted, rect => rect.Contains(cell / 2, cell / 2)); // the 5 in the first line
 
 		grid.ProcessKey(Keys.Shift | Keys.D4);
 		Assert.True(grid.HasProposed);

@@ -595,7 +595,7 @@ BaseGameForm: EscapeForm
 		set {
 			if (ShowForPrint)
 				PrintGradient = value;
-			else
+			else if (ShowForImage)
 				ImageGradient = value;
 	} }
 
@@ -977,7 +977,7 @@ BaseGameForm: EscapeForm
 	{
 		int	count = SelectedCount;
 		if (count > 0)
-			return nextGameIndex++ < count;
+			return ++nextGameIndex < count;
 
 	//generated
 		GameBase	game = lastGame = GameGenerator.GenerateGame(GameBase.GetLevelCount(ForLevel, 0), GameBase.GetLevelCount(ForLevel, 1), false);

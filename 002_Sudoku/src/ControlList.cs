@@ -188,7 +188,7 @@ public class ControlList : Panel, IEnumerable
             autoLines++;
          }
 
-         aHolder.Size = new Size(returnWidth, autoLines * realCellHeight + cs_height);
+         aHolder.Size = new Size(returnWidth - vsbWidth, autoLines * realCellHeight + cs_height);
       }
       else
       {
@@ -311,7 +311,7 @@ public class ControlList : Panel, IEnumerable
       Cursor.Current = Cursors.WaitCursor;
       checkAll = true;
       int count = ControlsCount;
-      bool state = (CheckedCount < count / 2);
+      bool state = (CheckedCount * 2 < count);
       IEnumerator aenum = GetEnumerator();
 
       while (aenum.MoveNext())
@@ -402,7 +402,7 @@ public class ControlList : Panel, IEnumerable
 
          if (!isControl)
          {
-            if (key == Keys.Space)
+            if (key == Keys.Space && c != null)
             {
                c.Checked = !c.Checked;
                return true;
@@ -430,6 +430,7 @@ public class ControlList : Panel, IEnumerable
             }
 
             int originalIndex = SelectedIndex;
+            UnselectControl();
             ControlsIn.RemoveAt(originalIndex);
             OnItemDeleted(item, EventArgs.Empty);
 

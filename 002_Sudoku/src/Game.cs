@@ -83,6 +83,7 @@ static class Game
 	static string[] excSettings = { "LargeFonts", "AutoDetect", "RunMultiple", "DownloadIn", "CheckEvery",
 		"CommonPath", "ShowNewItems", "ItemsPath", "MiniButtons", "PatternPlus", "StartLayout", "PrintCellSize" };
 	static int loadCount;
+	static int saveCount; // saves queued to the pool and not ended yet
 	static DigitList listDigitSys = new DigitList();
 	static GamesList listGamesSys = new GamesList();
 	static CountList listCountSys = new CountList();
@@ -918,9 +919,9 @@ static class Game
 		{
 			fullPath = dlg.InitialDirectory;
 			if (dlg.FilterIndex == 1)
-				itemsFolder = fullPath;
-			else if (dlg.FilterIndex == 2)
 				imagesFolder = fullPath;
+			else if (dlg.FilterIndex == 2)
+				itemsFolder = fullPath;
 			else if (forItems)
 				itemsFolder = fullPath;
 			else
@@ -2509,6 +2510,7 @@ static class Game
 	}
 
 	static bool IsToSaveLists =>
+		listPlayed.IsChanged || listPlayer.IsChanged ||
 		listDigitUsr.IsChanged || listDigitPls.IsChanged ||
 		listGamesUsr.IsChanged || listGamesPls.IsChanged ||
 		listCountUsr.IsChanged || listCountPls.IsChanged ||
@@ -2550,7 +2552,8 @@ static class Game
 	{
 		if (list.IsChanged)
 		{
-			ThreadPool.QueueUserWorkItem(SaveList, new Pair(fileName, list));
+			Interlocked.Increment(ref saveCount);
+			ThreadPool.QueueUserWorkItem(state => { SaveList(state); Interlocked.Decrement(ref saveCount); }, new Pair(fileName, list));
 		}
 	}
 
@@ -2572,6 +2575,7 @@ static class Game
 	{
 		try
 		{
+			SpinWait.SpinUntil(() => Interlocked.Add(ref saveCount, 0) == 0, 9999);
 			rwLock.AcquireWriterLock(9999);
 			if (rwLock.IsWriterLockHeld)
 			{
@@ -2597,7 +2601,8 @@ static class Game
 		ItemList list = (ItemList)objects.Second;
 
 		// Для сохранения предыдущего файла - его переименовывают в *.bak
-		if (File.Exists(fileName))
+		bool entered = EnterSaveLoad();
+		if (entered && File.Exists(fileName))
 		{
 			try
 			{
@@ -2612,7 +2617,7 @@ static class Game
 			}
 			catch { }
 		}
-		if (EnterSaveLoad())
+		if (entered)
 		{
 			Monitor.Enter(list);
 			FileWriter writer = null;
@@ -2703,7 +2708,7 @@ static class Game
 			reader.Close();
 		}
 		ItemList list0 = null, list1 = null;
-		bool usrFolder = filePath.StartsWith("User");
+		bool usrFolder = filePath.StartsWith(Paths.UsersFilesPath, StringComparison.OrdinalIgnoreCase);
 		int count0 = 0, count1 = 0;
 		FillPage storePage = fillPage;
 

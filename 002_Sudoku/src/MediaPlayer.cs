@@ -26,7 +26,7 @@ namespace Teltaren.Sudoku
             if (!HasInList(filePath))
             {
                 fi = new FileInfo(filePath);
-                if (fi.Length <= 58) return false;
+                if (!fi.Exists || fi.Length <= 58) return false;
             }
             IMediaPlayer plr = null;
             if (soundPlayer.HasInList(filePath)) plr = soundPlayer;
@@ -34,7 +34,7 @@ namespace Teltaren.Sudoku
             if (plr == null && useSoundPlayer
                 && Path.GetExtension(filePath).ToLower() == ".wav") plr = soundPlayer;
             if (plr == null) plr = audioPlayer;
-            if (player==plr) plr.Close();
+            if (player != null && player != plr) player.Close();
             player = plr;
             return plr != null;
         }

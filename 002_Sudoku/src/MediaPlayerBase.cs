@@ -54,7 +54,7 @@ namespace Teltaren.Sudoku
         {
             Close();
             string t = type;
-            switch (Path.GetExtension(sound).ToLower().Substring(1))
+            switch (Path.GetExtension(sound).ToLower().TrimStart('.'))
             {
                 case "mid": case "midi": t = "sequencer"; break;
                 case "wav": t = "waveaudio"; break;

@@ -43,7 +43,7 @@ internal class Program
 		Version ver = Environment.OSVersion.Version;
 		int major = ver.Major;
 		PrevWindows = (major <= 5);
-		NextWindows = (major >= 6 && ver.Minor >= 2);
+		NextWindows = (major > 6 || major == 6 && ver.Minor >= 2);
 		Application.EnableVisualStyles();
 		if (Application.RenderWithVisualStyles)
 		{

@@ -83,7 +83,7 @@ namespace Teltaren.Sudoku
                 }
             }
             Color clr = c ? Color.White : Color.FromArgb(red * t, green * t, blue * t);
-            SetPixelV(hDC, place.X, place.Y, clr.ToArgb());
+            SetPixelV(hDC, place.X, place.Y, ColorTranslator.ToWin32(clr));
         }
     }
 }

@@ -476,9 +476,11 @@ internal class GameDigits : DigitsHolder {
                 SetProposed(digit, k, line, column);
                 return;
             }
+        byte oldest = _proposed[digit, 0];
         for (k = 0, count--; k < count; k++)
             _proposed[digit, k] = _proposed[digit, k + 1];
         SetProposed(digit, count, line, column);
+        RefreshProposed(oldest, true);
     }
 
     protected bool CanAcceptProposed(int digit) {

@@ -108,6 +108,12 @@ class Caption : DrawnPanel
     list.Add(this);
   }
 
+  protected override void Dispose(bool disposing)
+  {
+    list.Remove(this);
+    base.Dispose(disposing);
+  }
+
   protected override void OnPaintBackground(PaintEventArgs pea)
   {
     Rectangle rect = ClientRectangle;
@@ -637,6 +643,16 @@ class TimerControl : BaseControl
     tsh.Start();
 
     SetToolTip();
+  }
+
+  protected override void Dispose(bool disposing)
+  {
+    if (disposing)
+    {
+      timerPlay.Stop();
+      timerShow.Stop();
+    }
+    base.Dispose(disposing);
   }
 
   ~TimerControl()

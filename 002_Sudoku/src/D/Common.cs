@@ -175,8 +175,8 @@ static class Common {
 			y = bottom;
 			break;
 		case ScreenPosition.Center:
-			x = right / 2;
-			y = bottom / 2;
+			x = (left + right) / 2;
+			y = (top + bottom) / 2;
 			break;
 		}
 		form.Location = new Point(x, y);

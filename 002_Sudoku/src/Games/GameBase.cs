@@ -15,7 +15,7 @@ abstract class GameBase: GameItem, IComparable {
 		showOutsides = true, showProposed = true, hideProposed = true, placeCurrent = true;
 
 	protected GameBase() { }
-	public void SetDigits(byte[,] digits) { ArrayService.Copy(digits, this.digits); CountValues(); }
+	public void SetDigits(byte[,] digits) { ArrayService.Copy(digits, this.digits); bytes = null; CountValues(); }
 	public void GetDigits(byte[,] digits) { if (digits != null) ArrayService.Copy(this.digits, digits); }
 	public void SetState(bool showOutsides, bool showCount, bool showRemained, bool preventBad,
 		bool showProposed, bool hideProposed, bool placeCurrent

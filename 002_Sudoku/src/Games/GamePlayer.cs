@@ -92,7 +92,7 @@ class GamePlayer: GameItem, IComparable {
 		if (i == 0) {
 			float x = (float) totalWinned / (float) totalPlayed;
 			float y = (float) that.totalWinned / (float) that.totalPlayed;
-			i = y == x? 0: y > x? 1: -1;
+			i = y.CompareTo(x);
 		}
 		if (i == 0) return DateTime.Compare(dateSet, that.dateSet);
 		return i;

@@ -105,7 +105,8 @@ class BrushedForm : CapturedForm
 		if (texture != null && (fromImage || textured || !SystemLeader))
 		{
 			if (textureColor.IsEmpty)
-				textureColor = ImageSevices.GetAverageColor(new Bitmap(texture));
+				using (Bitmap copy = new Bitmap(texture))
+					textureColor = ImageSevices.GetAverageColor(copy);
 			color = textureColor;
 		}
 		BackColor = color.IsEmpty ? SystemBack : color;

@@ -359,7 +359,7 @@ internal static class PrintDigits
     Size size = gmSize;
     int rows = printingBounds.Height/size.Height;
     int cols = printingBounds.Width/size.Width;
-    if(rows==0 && cols==0) return;
+    if(rows==0 || cols==0) return;
 
     #region Paint Content ---------------------------------------------------------------
     forImage = false;

@@ -386,23 +386,35 @@ static class Paths
         // Items in one folder
         if (AppSettings.CommonItems)
         {
-            string temp = AppSettings.CommonPath;
-            string common = Path.Combine (Path.GetDirectoryName(Application.CommonAppDataPath), "Inner Files");
-            
-            if (Common.IsEmpty(temp))
-                temp = common;
+            try
+            {
+                string temp = AppSettings.CommonPath;
+                string common = Path.Combine (Path.GetDirectoryName(Application.CommonAppDataPath), "Inner Files");
                 
-            TestForFolder (temp);
-            
-            if (!System.Security.SecurityManager.IsGranted(
-                new System.Security.Permissions.FileIOPermission(
-                System.Security.Permissions.FileIOPermissionAccess.Write, temp)))
+                if (Common.IsEmpty(temp))
+                    temp = common;
+                    
+                TestForFolder (temp);
+                
+                if (!System.Security.SecurityManager.IsGranted(
+                    new System.Security.Permissions.FileIOPermission(
+                    System.Security.Permissions.FileIOPermissionAccess.Write, temp)))
+                {
+                    AppSettings.CommonItems = false;
+                    TestForFolder (UsersFilesPath = common);
+                }
+                else
+                    UsersFilesPath = temp;
+            }
+            // The shared folder cannot be made or written: the items stay in the user's own folder (SetUsersFilesPath)
+            catch (UnauthorizedAccessException)
             {
                 AppSettings.CommonItems = false;
-                TestForFolder (UsersFilesPath = common);
             }
-            else
-                UsersFilesPath = temp;
+            catch (IOException)
+            {
+                AppSettings.CommonItems = false;
+            }
         }
         
         TestForFolder (UserAppDataPath);

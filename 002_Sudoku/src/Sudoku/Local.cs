@@ -592,7 +592,7 @@ abstract class LocalBase
 		{
 			if(text[0] == ' ' && text.IndexOf('\n') == -1)
 			{
-				text = text.Substring(1);
+				text = text.Substring(1).TrimEnd(' ');
 			}
 		}
 		return text;

@@ -54,6 +54,8 @@ internal class MenuItemEx : MenuItem
             {
                 itemHeight = height + 3;
             }
+            if (boldsFont != null)
+                boldsFont.Dispose();
             boldsFont = new Font(itemsFont, FontStyle.Bold);
         }
     }
@@ -352,6 +354,8 @@ internal class MenuItemEx : MenuItem
                 return form;
             }
             Control ctrl = FindControl(this);
+            if (ctrl == null && GetMainMenu() != null)
+                ctrl = GetMainMenu().GetForm();
             form = ctrl as Form; 
             if (form == null)
             {

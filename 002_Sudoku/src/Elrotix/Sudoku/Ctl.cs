@@ -67,7 +67,7 @@ class OneFromPanel : UserControl
   void SetInfo()
   {
     int lastIndex = itemsCount - 1;
-    if ( lastIndex > 0 )
+    if ( lastIndex >= 0 )
     {
       if ( selectedIndex < 0 )
         selectedIndex = lastIndex;

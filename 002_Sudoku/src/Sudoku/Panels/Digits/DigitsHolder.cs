@@ -1717,7 +1717,7 @@ class DigitsHolder : BaseControl
       {
         int line = GetByteLine(b);
         int column = GetByteColumn(b);
-        if (line != currentLine && column != currentColumn)
+        if (line != currentLine || column != currentColumn)
           RefreshCell(line, column, false);
       }
     }
