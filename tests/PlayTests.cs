@@ -224,7 +224,7 @@ public class PlayTests
 
 	// Under S6 and S3: a move taken back repaints its cell when its digit is the current one,
 	// and Empty takes the proposals away before it repaints the grid; under S4 another current digit
-	// repaints the cells of the former one, also in the current cell's line.
+	// repaints the cells of the former one as not selected, also in the current cell's line.
 	[Fact]
 	public void AnUndoneCellAndEmptiedProposalsAreRepainted()
 	{
@@ -245,8 +245,11 @@ public class PlayTests
 
 		DigitsHolder.SetCurrent(5);
 		repainted.Clear();
+		bool fiveSelected = true;
+		grid.Paint += (sender, ea) => { if (ea.ClipRectangle.Contains(8 * cell + cell / 2, 7 * cell + cell / 2)) fiveSelected = grid.InSelected(7, 8); };
 		DigitsHolder.SetCurrent(7);
 		Assert.Contains(repainted, rect => rect.Contains(cell / 2, cell / 2)); // the 5 in the first line
+		Assert.False(fiveSelected); // the 5 of the last column is painted as not selected
 
 		grid.ProcessKey(Keys.Shift | Keys.D4);
 		Assert.True(grid.HasProposed);

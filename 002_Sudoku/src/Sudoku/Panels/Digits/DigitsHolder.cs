@@ -1730,7 +1730,11 @@ class DigitsHolder : BaseControl
   {
     if (selectedDigits == null) return;
     if (ShowSelected && digitSelected != digit)
+    {
+      showSelected = false; // the former digit's cells are painted as not selected
       RefreshSelected();
+      showSelected = true;
+    }
     digitSelected = digit;
     ArrayService.Clear(selectedDigits);
     int ind = 0;
