@@ -78,7 +78,7 @@ internal class ColorsViewer : Control
 // exclude transparent color
             if (col != Color.Transparent)      rawColors[pos++] = col;
         }
-        byte[] swap = { 7, 40, 50, 24,122, 68, 46, 80,116, 28, 25, 35, 90,112, 31, 23, 97, 51,130, 95,
+        byte[] order = { 7, 40, 50, 24,122, 68, 46, 80,116, 28, 25, 35, 90,112, 31, 23, 97, 51,130, 95,
                        27, 11,108, 98, 44, 22, 21, 19, 42, 29, 49,119,125, 56, 89,121, 99, 26, 85,128,
                        34, 37,113,118,139, 71, 13, 82, 38,100,129, 48, 77, 41,  9, 83, 55, 12, 61, 33,
                        39, 10, 79, 15,107, 14, 81, 36, 30, 45,132,135, 52, 88,123,124,105, 16, 94,138,
@@ -90,7 +90,7 @@ internal class ColorsViewer : Control
         {
             for (int c = 0; c < 7; c++)
             {
-                colors[c * 20 + r] = rawColors[swap[r * 7 + c]];
+                colors[c * 20 + r] = rawColors[order[r * 7 + c]];
             }
         }
         
