@@ -298,27 +298,27 @@ static class Game
 		timerSolving.Tick += Solve_Tick;
 		ControlSet.Click += Control_Click;
 
-		var tbSize = Program.GetScaledSize(13);
-		var tbs = new Size(tbSize, tbSize);
+		var btnSize = Program.GetScaledSize(13);
+		var tbs = new Size(btnSize, btnSize);
 		if (AppSettings.MiniButtons)
 		{
-			var btnStyle = btnGameLayout = new ImageButton();
+			var btnLayout = btnGameLayout = new ImageButton();
 			var btnMinus = btnSizeMinus = new ImageButton();
 			var btnPlus = btnSizePlus = new ImageButton();
-			btnStyle.Size = btnMinus.Size = btnPlus.Size = tbs;
+			btnLayout.Size = btnMinus.Size = btnPlus.Size = tbs;
 
-			btnPlus.Parent = btnMinus.Parent = btnStyle.Parent = form;
-			btnStyle.Name = "GLayout";
+			btnPlus.Parent = btnMinus.Parent = btnLayout.Parent = form;
+			btnLayout.Name = "GLayout";
 			btnMinus.Name = "SizeSub";
 			btnPlus.Name = "SizeAdd";
-			Local.SetToolTip(btnStyle);
+			Local.SetToolTip(btnLayout);
 			Local.SetToolTip(btnMinus);
 			Local.SetToolTip(btnPlus);
-			btnStyle.Click += Button_ChangeGameLayout;
+			btnLayout.Click += Button_ChangeGameLayout;
 			btnMinus.Click += Button_ChangeSize;
 			btnPlus.Click += Button_ChangeSize;
 
-			btnStyle.ImageIndex = 0;
+			btnLayout.ImageIndex = 0;
 			btnMinus.ImageIndex = 4;
 			btnPlus.ImageIndex = 5;
 		}
@@ -327,19 +327,19 @@ static class Game
 		if (AppSettings.PatternPlus)
 		{
 			var btnReflect = Game.btnReflect = new ImageButton();
-			var btnGeneral = Game.btnPattern = new ImageButton();
-			btnReflect.Size = btnGeneral.Size = tbs;
+			var btnPattern = Game.btnPattern = new ImageButton();
+			btnReflect.Size = btnPattern.Size = tbs;
 
-			btnGeneral.Parent = btnReflect.Parent = form;
+			btnPattern.Parent = btnReflect.Parent = form;
 			btnReflect.Name = "ReflectIt";
 			btnReflect.Click += InPattern_Click;
-			btnGeneral.Name = "InPattern";
-			btnGeneral.Click += InPattern_Click;
+			btnPattern.Name = "InPattern";
+			btnPattern.Click += InPattern_Click;
 
-			btnGeneral.ImageIndex = 6;
+			btnPattern.ImageIndex = 6;
 			btnReflect.ImageIndex = 7;
-			btnGeneral.Visible = false;
-			Local.SetToolTip(btnGeneral);
+			btnPattern.Visible = false;
+			Local.SetToolTip(btnPattern);
 			btnReflect.Visible = false;
 			Local.SetToolTip(btnReflect);
 		}
@@ -424,15 +424,15 @@ static class Game
 			miSet.Add(sn, soundHandler);
 		}
 
-		var soundClick = new EventHandler(Buttons_Selected);
+		var buttonsHandler = new EventHandler(Buttons_Selected);
 		cm = ContextMenuEx.GetContextMenu(gamesButtons);
 		cm.Popup += Buttons_Popup;
 		if (Application.RenderWithVisualStyles)
 		{
-			cm.Add("SysShape", soundClick);
+			cm.Add("SysShape", buttonsHandler);
 		}
-		cm.Add("BoldFont", soundClick);
-		cm.Add("HideThem", soundClick);
+		cm.Add("BoldFont", buttonsHandler);
+		cm.Add("HideThem", buttonsHandler);
 
 		Application.Idle += Application_Idle;
 		form.Activated += MainForm_Activated;
@@ -1167,19 +1167,19 @@ static class Game
 
 	static void ChangeTexture(string folder, string name, string path, bool byLayout, bool common)
 	{
-		bool isFolder = name == "ITexture";
-		if (isFolder && WallpaperUsage(Common.IsShift, Common.IsControl))
+		bool isInternal = name == "ITexture";
+		if (isInternal && WallpaperUsage(Common.IsShift, Common.IsControl))
 		{
 			return;
 		}
 		Config conf = Config.GetConfig();
-		string file, nameF, pathT;
-		conf.GetCurrentTexture(out file, out nameF, out pathT);
+		string filename, foldername, fullname;
+		conf.GetCurrentTexture(out filename, out foldername, out fullname);
 		if (byLayout)
 		{
 			SetLayoutPref(common);
 		}
-		else if (isFolder)
+		else if (isInternal)
 		{
 			conf.SetCurrentTexture("", "", "");
 		}
@@ -1193,7 +1193,7 @@ static class Game
 			conf.SetCurrentTexture(name, folder, "");
 			conf.DesktopBack = false;
 		}
-		if (!conf.SameCurrentTexture(file, nameF, pathT) && !conf.DesktopBack)
+		if (!conf.SameCurrentTexture(filename, foldername, fullname) && !conf.DesktopBack)
 		{
 			SetMainFormBack();
 		}
@@ -1214,11 +1214,11 @@ static class Game
 		}
 		else
 		{
-			string filePath, folderName, fullPath;
-			conf.GetCurrentTexture(out folderName, out filePath, out fullPath);
+			string foldername, filename, fullPath;
+			conf.GetCurrentTexture(out filename, out foldername, out fullPath);
 			if (fullPath == "")
 			{
-				fullPath = BacksService.GetPath(filePath, folderName);
+				fullPath = BacksService.GetPath(foldername, filename);
 			}
 			BrushedForm.FullImageSize = conf.FullImageSize;
 			if (fullPath != null && File.Exists(fullPath))
@@ -1560,7 +1560,7 @@ static class Game
 		ShowGameInfo("");
 	}
 
-	static int LayouChecks(int leftSide, int fromSideD)
+	static int LayoutChecks(int leftSide, int fromSideD)
 	{
 		var timerButtons = Game.timerButtons;
 		var cellDigits = Game.cellDigits;
@@ -1599,12 +1599,12 @@ static class Game
 		}
 		int fromSideD = gameDigits.Bottom - cellDigits.Height;
 		mainForm.ClientSize = new Size(gameX + cellSize * 4 + fromSideR, gameDigits.Bottom + fromSideB);
-		int leftSide = mainForm.ClientSize.Width;
+		int rightSide = mainForm.ClientSize.Width;
 
-		timerButtons.Location = new Point(leftSide - fromSideR - tbSize.Width, fromSideT);
+		timerButtons.Location = new Point(rightSide - fromSideR - tbSize.Width, fromSideT);
 		gamesButtons.Location = new Point(timerButtons.Left, fromSideD);
 
-		LayouChecks(rightDigits ? allDigits.Right : gameDigits.Right, fromSideD);
+		LayoutChecks(rightDigits ? allDigits.Right : gameDigits.Right, fromSideD);
 
 		int infoY = gameDigits.Bottom + 4;
 		infoLine.Location = new Point(fromSideL, infoY);
@@ -1644,12 +1644,12 @@ static class Game
 		cellDigits.Location = showDigits ? new Point(oneX, fromSideD) : Point.Empty;
 		mainForm.ClientSize = new Size(oneX + gapXY +
 			cellSize * (showDigits ? 5 : 4) + fromSideR, gameDigits.Bottom + fromSideB);
-		int leftSide = mainForm.ClientSize.Width;
+		int rightSide = mainForm.ClientSize.Width;
 
-		timerButtons.Location = new Point(leftSide - fromSideR - tbSize.Width + 1, fromSideT);
+		timerButtons.Location = new Point(rightSide - fromSideR - tbSize.Width + 1, fromSideT);
 		gamesButtons.Location = new Point(timerButtons.Left, fromSideD);
 
-		int checkX = LayouChecks(showDigits ? oneDigits.Right : gameDigits.Right, fromSideD);
+		int checkX = LayoutChecks(showDigits ? oneDigits.Right : gameDigits.Right, fromSideD);
 
 		int infoY = gameDigits.Bottom + 4;
 		infoLine.Location = new Point(fromSideL, infoY);
@@ -1690,13 +1690,13 @@ static class Game
 		oneDigits.Location = new Point(oneX, fromSideT);
 		cellDigits.Location = new Point(oneX, oneY);
 		mainForm.ClientSize = new Size(lineDigits.Right + fromSideR, colmDigits.Bottom + fromSideB);
-		int leftSide = mainForm.ClientSize.Width;
+		int rightSide = mainForm.ClientSize.Width;
 
-		timerButtons.Location = new Point(leftSide - fromSideR - tbSize.Width, fromSideT);
+		timerButtons.Location = new Point(rightSide - fromSideR - tbSize.Width, fromSideT);
 		gamesButtons.Location = new Point(timerButtons.Left, oneY);
 
 		int infoY = colmDigits.Bottom + 4;
-		int checkX = LayouChecks(oneDigits.Right, oneY);
+		int checkX = LayoutChecks(oneDigits.Right, oneY);
 		statLine.Location = new Point(checkX, infoY);
 		infoLine.Location = new Point(fromSideL, infoY);
 		infoLine.SetSize(new Size(gameDigits.Width + cellDigits.Width + gapXY, 0));
@@ -1729,7 +1729,7 @@ static class Game
 		{
 			planned = 2;
 		}
-		gameLayout = (GameLayout)Enum.ToObject(typeof(GameLayout), planned);
+		gameLayout = (GameLayout)planned;
 		NewControlsLayout();
 	}
 
@@ -2596,9 +2596,9 @@ static class Game
 
 	static void SaveList(object state)
 	{
-		var objects = (Pair)state;
-		string fileName = (string)objects.First;
-		ItemList list = (ItemList)objects.Second;
+		var pair = (Pair)state;
+		string fileName = (string)pair.First;
+		ItemList list = (ItemList)pair.Second;
 
 		// Для сохранения предыдущего файла - его переименовывают в *.bak
 		bool entered = EnterSaveLoad();
@@ -2639,9 +2639,9 @@ static class Game
 	{
 		if (EnterSaveLoad())
 		{
-			var objects = (Pair)state;
-			string fileName = (string)objects.First;
-			ItemList list = (ItemList)objects.Second;
+			var pair = (Pair)state;
+			string fileName = (string)pair.First;
+			ItemList list = (ItemList)pair.Second;
 
 			FileReader reader = null;
 			try
@@ -3876,7 +3876,7 @@ static class Game
 		if (played == null)
 		{
 			isContinue = false;
-			Game.startSet = startSet = (StartSet)gameItem;
+			startSet = (StartSet)gameItem;
 			gameDigits.ClearUndoRedo();
 			gameDigits.ClearAllProposed(false);
 		}
@@ -3886,9 +3886,9 @@ static class Game
 			gameDigits.undo = played.GetUndo();
 			gameDigits.redo = played.GetRedo();
 			played.GetProposed(gameDigits.proposed);
-			Game.startSet = startSet = (StartSet)listGames.Matchs(played);
+			startSet = (StartSet)listGames.Matchs(played);
 			if (startSet == null)
-				Game.startSet = startSet = new StartSet(gameDigits.digits);
+				startSet = new StartSet(gameDigits.digits);
 			startSet.Guid = played.Guid;
 			// если игра отсутствует, нужно добавить её в список
 			bool added = listGames.AddNew(startSet);
@@ -4984,13 +4984,13 @@ static class Game
 	static bool Game_CanStartChanged(bool force)
 	{
 		bool chk = CanStart;
-		bool endChanged = canStart != chk;
-		if (endChanged || force)
+		bool changed = canStart != chk;
+		if (changed || force)
 		{
 			timerButtons.CanStart = (canStart = chk) && !gameDigits.InPattern;
 			GameState = chk ? GameState.CanStart : GameState.InPreset;
 		}
-		return endChanged;
+		return changed;
 	}
 
 	static void Control_Click(string name)
@@ -5001,7 +5001,7 @@ static class Game
 		bool shift = Common.IsShift;
 		bool alt = Common.IsAlt;
 		bool isSimple = Common.IsNone;
-		bool just2 = !alt && shift && !ctrl;
+		bool onlyShift = !alt && shift && !ctrl;
 		bool waitFocus = true;
 		GameState wasState = gameState;
 		switch (name)
@@ -5017,20 +5017,20 @@ static class Game
 			case "Exists": conf.ToExisting = !conf.ToExisting; break;
 			case "ToNext": conf.MoveToNext = !conf.MoveToNext; break;
 			case "Prevent":
-				if (!BeforeGame && (just2 || ctrl))
+				if (!BeforeGame && (onlyShift || ctrl))
 				{
 					SwitchShowWritten();
 				}
-				else if (BeforeGame && (just2 || ctrl || gameDigits.InPattern))
+				else if (BeforeGame && (onlyShift || ctrl || gameDigits.InPattern))
 				{
 					SwitchInPatternMode();
 				}
-				else if (!just2)
+				else if (!onlyShift)
 				{
 					conf.PreventBad = !conf.PreventBad;
 				} break;
 			case "SProposed":
-				if (just2)
+				if (onlyShift)
 				{
 					hideProposed = !hideProposed;
 					dnCheckSet.SetChecked(name, conf.ShowProposed); // show everytime
@@ -5046,7 +5046,7 @@ static class Game
 			case "Cell":
 				if (!alt)
 				{
-					if (just2)
+					if (onlyShift)
 					{
 						gameDigits.ClearPropose();
 					}
@@ -5157,11 +5157,11 @@ static class Game
 		canClear = CanClear;
 		canNew = canGames = CanGames;
 
-		var names = gamesButtons.Controls.GetEnumerator();
+		var controls = gamesButtons.Controls.GetEnumerator();
 		var seen = new StringCollection();
-		while (names.MoveNext())
+		while (controls.MoveNext())
 		{
-			string name = ((Control)names.Current).Name;
+			string name = ((Control)controls.Current).Name;
 			object val = Common.GetField(typeof(Game), "can" + name);
 			if (val != null)
 			{
