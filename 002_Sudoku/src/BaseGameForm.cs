@@ -923,7 +923,7 @@ BaseGameForm: EscapeForm
 
 	//--------------------------------------------------------------------------
 
-	protected GamePage SelectedPage { get { return (GamePage)(Object)tabsHolder.SelectedTab; } }
+	protected GamePage SelectedPage { get { return (GamePage)tabsHolder.SelectedTab; } }
 	public virtual bool CanSaveImage { get { return IsSelected; } }
 	public virtual int SelectedCount { get { return SelectedPage.SelectedCount; } }
 
@@ -1061,9 +1061,9 @@ BaseGameForm: EscapeForm
 			config.PViewAlign = vAlign = ! vAlign;
 
 		Rectangle	ptRect;
-		int		bad = (Width - ClientSize.Width) / 2;
+		int		border = (Width - ClientSize.Width) / 2;
 		int		wid = gameDigits.Left
-				+ bad - 8 + (Program.NextWindows? bad: 0);
+				+ border - 8 + (Program.NextWindows? border: 0);
 
 		Size	sz = new Size(wid, Height);
 		bool	isCaptured = Console.CapsLock;
@@ -1352,9 +1352,7 @@ BaseGameForm: EscapeForm
 	SetGameDigitsColors()
 	{
 		GameDigits	gd = gameDigits;
-		bool		flag = ! ShowForGames && ! LikeInGame;
-
-		checkGradient.Enabled = flag;
+		checkGradient.Enabled = ! ShowForGames && ! LikeInGame;
 		if (ShowForGames) {
 			gd.ThickGroup = gameItself.ThickGroup;
 			gd.ThickEdges = gameItself.ThickEdges;

@@ -577,7 +577,7 @@ class TimerControl : BaseControl
   
   DateTime timeStart = DateTime.Now;
   bool showSeconds = true;
-  string isShown = "";
+  string shownText = "";
 
   public TimerControl()
   {
@@ -737,54 +737,30 @@ class TimerControl : BaseControl
 
   void StopTimer()
   {
-    Timer t;
-
-    Monitor.Enter(t = timerShow);
-
-    try
+    lock (timerShow)
     {
       isStopped = true;
-    }
-    finally
-    {
-      Monitor.Exit(t);
     }
   }
 
   void ResumeTimer()
   {
-    Timer t;
-
-    Monitor.Enter(t = timerShow);
-
-    try
+    lock (timerShow)
     {
       isStopped = false;
 
       prevShowing = DateTime.Now;
     }
-    finally
-    {
-      Monitor.Exit(t);
-    }
   }
 
   void ResetTimer()
   {
-    Timer t;
-
-    Monitor.Enter(t = timerShow);
-
-    try
+    lock (timerShow)
     {
       isStopped = false;
 
       timeShowing = TimeSpan.Zero;
       prevShowing = DateTime.MinValue;
-    }
-    finally
-    {
-      Monitor.Exit(t);
     }
   }
 
@@ -872,7 +848,7 @@ class TimerControl : BaseControl
 
   public override void PaintContent(Graphics grfx)
   {
-    isShown = "";
+    shownText = "";
 
     Program.ApplySmoothText(grfx, true);
 
@@ -944,7 +920,7 @@ class TimerControl : BaseControl
       }
     }
 
-    if (toShow != isShown)
+    if (toShow != shownText)
     {
       StringFormat format = new StringFormat();
 
@@ -976,7 +952,7 @@ class TimerControl : BaseControl
       brush.Dispose();
       format.Dispose();
 
-      isShown = toShow;
+      shownText = toShow;
 
       SetToolTip();
     }
@@ -995,11 +971,7 @@ class TimerControl : BaseControl
 
   void TimerShow_Tick(object obj, EventArgs ea)
   {
-    Timer t;
-
-    Monitor.Enter(t = timerShow);
-
-    try
+    lock (timerShow)
     {
       if (useTimer && !isStopped)
       {
@@ -1010,10 +982,6 @@ class TimerControl : BaseControl
 
         prevShowing = now;
       }
-    }
-    finally
-    {
-      Monitor.Exit(t);
     }
 
     if (ShowTimerPlus && (IsOffTime || (timerMode != TimerMode.YShow) || !Started))

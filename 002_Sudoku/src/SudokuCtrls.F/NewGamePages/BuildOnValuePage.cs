@@ -139,14 +139,14 @@ internal class BuildOnValuePage : NewGamePage
     Label labCounts = labelCounts;
     CheckBox checkPrec = checkPrecise;
     Button filterBtn = buttonFilter;
-    Label labPreciselabelPrecise = this.labelPrecise;
+    Label labPrecise = this.labelPrecise;
     NumericUpDown qtyPrecise = udQtyPrecise;
     Label labelItems = this.labelItems;
     Label labelFrom = this.labelFrom;
     NumericUpDown qtyFrom = udQtyFrom;
     Label labelTo = this.labelTo;
     NumericUpDown qtyTo = udQtyTo;
-    Panel panelControls = contrCounts;
+    Panel panelCounts = contrCounts;
     Panel panelChecks = contrChecks;
     Panel panelLists = contrsLists;
 
@@ -176,7 +176,7 @@ internal class BuildOnValuePage : NewGamePage
     AddControlToBottom(panelLists, ctrlsDigits).Height = sizeDigits;
     AddControlToBottom(panelLists, ctrlsPCells).Height = sizePCells;
 
-    AddControlToTop(this, panelControls).Height = sizeCounts;
+    AddControlToTop(this, panelCounts).Height = sizeCounts;
     delimiter.Parent = this;
     AddControlToTop(this, panelChecks).Height = sizeChecks;
 
@@ -201,24 +201,24 @@ internal class BuildOnValuePage : NewGamePage
     checkCount.Top = checkDigit.Top = labChecks.Top = checkGroup.Top = checkPCell.Top
       = (sizeChecks - checkCount.Height) / 2;
 
-    labCounts.Parent = panelControls;
+    labCounts.Parent = panelCounts;
     labCounts.Name = "LCounts";
-    checkPrec.Parent = panelControls;
+    checkPrec.Parent = panelCounts;
     checkPrec.Name = "CPrecise";
-    labPreciselabelPrecise.Parent = panelControls;
-    labPreciselabelPrecise.Name = "LQty";
-    qtyPrecise.Parent = panelControls;
+    labPrecise.Parent = panelCounts;
+    labPrecise.Name = "LQty";
+    qtyPrecise.Parent = panelCounts;
     qtyPrecise.Controls[1].Name = "Qty";
-    labelItems.Parent = panelControls;
-    labelFrom.Parent = panelControls;
+    labelItems.Parent = panelCounts;
+    labelFrom.Parent = panelCounts;
     labelFrom.Name = "LFrom";
-    qtyFrom.Parent = panelControls;
+    qtyFrom.Parent = panelCounts;
     qtyFrom.Controls[1].Name = "QFrom";
-    labelTo.Parent = panelControls;
+    labelTo.Parent = panelCounts;
     labelTo.Name = "LTo";
-    qtyTo.Parent = panelControls;
+    qtyTo.Parent = panelCounts;
     qtyTo.Controls[1].Name = "QTo";
-    filterBtn.Parent = panelControls;
+    filterBtn.Parent = panelCounts;
     filterBtn.Name = "QFilter";
     filterBtn.FlatStyle = CommonStyles.ButtonStyle;
 
@@ -227,7 +227,7 @@ internal class BuildOnValuePage : NewGamePage
 
     labelTo.TextAlign = ContentAlignment.MiddleRight;
     labelFrom.TextAlign = ContentAlignment.MiddleRight;
-    labPreciselabelPrecise.TextAlign = ContentAlignment.MiddleRight;
+    labPrecise.TextAlign = ContentAlignment.MiddleRight;
     labelItems.TextAlign = ContentAlignment.MiddleLeft;
     labCounts.TextAlign = ContentAlignment.MiddleLeft;
     labChecks.TextAlign = ContentAlignment.MiddleLeft;
@@ -236,10 +236,10 @@ internal class BuildOnValuePage : NewGamePage
     qtyPrecise.TextAlign = HorizontalAlignment.Center;
 
     qtyPrecise.Width = qtyFrom.Width = qtyTo.Width = updnWidth;
-    filterBtn.Height = labCounts.Height = checkPrec.Height = labPreciselabelPrecise.Height
+    filterBtn.Height = labCounts.Height = checkPrec.Height = labPrecise.Height
       = labelItems.Height = labelTo.Height = labelFrom.Height = qtyPrecise.Height;
     qtyTo.Top = qtyFrom.Top = qtyPrecise.Top = checkPrec.Top = labCounts.Top = labelItems.Top
-      = labelTo.Top = labelFrom.Top = labPreciselabelPrecise.Top = filterBtn.Top
+      = labelTo.Top = labelFrom.Top = labPrecise.Top = filterBtn.Top
       = (sizeCounts - qtyPrecise.Height) / 2;
 
     checkCount.CheckedChanged += Counts_CheckedChanged;
@@ -260,7 +260,7 @@ internal class BuildOnValuePage : NewGamePage
     focused = ctrlsGroups;
 
     panelChecks.TabIndex = 1;
-    panelControls.TabIndex = 2;
+    panelCounts.TabIndex = 2;
     panelLists.TabIndex = 3;
     ctrlsGroups.TabIndex = 4;
     ctrlsDigits.TabIndex = 5;
