@@ -293,7 +293,7 @@ BaseGameForm: EscapeForm
 	{
 		int		currIndex = comboBox.SelectedIndex;
 		//	'0' is "Any"
-		GameLevel	nextLevel = currIndex > 0? (GameLevel)Enum.ToObject(typeof(GameLevel), currIndex - 1): GameLevel.Count;
+		GameLevel	nextLevel = currIndex > 0? (GameLevel)(currIndex - 1): GameLevel.Count;
 
 		//SelectedIndexChanged is fired when ANY change is during process
 		bySelectedIndex = (ForLevel != nextLevel);

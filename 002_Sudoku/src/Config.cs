@@ -129,16 +129,16 @@ internal class Config
 	public bool GameSameGroups = false;
 	public bool CurrSameGroups = false;
 	public bool OutsSameGroups = false;
-	public bool SysmButtons = false;
+	public bool SystemButtons = false;
 	public bool BoldButtons = false;
 	public bool HideButtons = true;
-	public bool SysmButtonsBas = false;
+	public bool SystemButtonsBas = false;
 	public bool BoldButtonsBas = false;
 	public bool HideButtonsBas = true;
-	public bool SysmButtonsPls = false;
+	public bool SystemButtonsPls = false;
 	public bool BoldButtonsPls = false;
 	public bool HideButtonsPls = true;
-	public bool SysmButtonsExt = false;
+	public bool SystemButtonsExt = false;
 	public bool BoldButtonsExt = false;
 	public bool HideButtonsExt = true;
 	public bool MainTextured = true;
@@ -293,23 +293,23 @@ internal class Config
 			if (!CommonForAll)
 			{
 				if (IsBasicLayout)
-					return SysmButtonsBas;
+					return SystemButtonsBas;
 				else if (IsBasicPlusLayout)
-					return SysmButtonsPls;
-				return SysmButtonsExt;
+					return SystemButtonsPls;
+				return SystemButtonsExt;
 			}
-			return SysmButtons;
+			return SystemButtons;
 		}
 		set
 		{
 			if (CommonForAll)
-				SysmButtons = value;
+				SystemButtons = value;
 			else if (IsBasicLayout)
-				SysmButtonsBas = value;
+				SystemButtonsBas = value;
 			else if (IsBasicPlusLayout)
-				SysmButtonsPls = value;
+				SystemButtonsPls = value;
 			else
-				SysmButtonsExt = value;
+				SystemButtonsExt = value;
 		}
 	}
 

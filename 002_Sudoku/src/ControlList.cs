@@ -145,7 +145,7 @@ public class ControlList : Panel, IEnumerable
          return;
       }
 
-      int returnWidth = ClientSize.Width;
+      int fullWidth = ClientSize.Width;
       Size ps = CellPadding;
       Size cs = CellSpacing;
       int cs_width = cs.Width, cs_height = cs.Height;
@@ -156,10 +156,10 @@ public class ControlList : Panel, IEnumerable
       int vsbWidth = SystemInformation.VerticalScrollBarWidth;
       if (VScroll)
       {
-         returnWidth += vsbWidth;
+         fullWidth += vsbWidth;
       }
 
-      int autoColumns = returnWidth / realCellWidth;
+      int autoColumns = fullWidth / realCellWidth;
       if (autoColumns == 0)
       {
          autoColumns = 1;
@@ -175,7 +175,7 @@ public class ControlList : Panel, IEnumerable
       if (autoLines * realCellHeight > ClientSize.Height)
       {
          // restart with VScroll taken care of
-         autoColumns = (returnWidth - vsbWidth) / realCellWidth;
+         autoColumns = (fullWidth - vsbWidth) / realCellWidth;
          if (autoColumns == 0)
          {
             autoColumns = 1;
@@ -188,7 +188,7 @@ public class ControlList : Panel, IEnumerable
             autoLines++;
          }
 
-         aHolder.Size = new Size(returnWidth - vsbWidth, autoLines * realCellHeight + cs_height);
+         aHolder.Size = new Size(fullWidth - vsbWidth, autoLines * realCellHeight + cs_height);
       }
       else
       {
@@ -306,7 +306,7 @@ public class ControlList : Panel, IEnumerable
       SetSelectedState(selectedIndex, false);
    }
 
-   public void TurnAllSelected()
+   public void TurnAllChecked()
    {
       Cursor.Current = Cursors.WaitCursor;
       checkAll = true;
@@ -371,9 +371,9 @@ public class ControlList : Panel, IEnumerable
       if (Common.IsControl)
       {
          bool s = Common.IsShift;
-         Keys key = (Keys) (Math.Sign(ea.Delta) > 0
+         Keys key = Math.Sign(ea.Delta) > 0
                                      ? (s ? Keys.Left  : Keys.Up)
-                                     : (s ? Keys.Right : Keys.Down));
+                                     : (s ? Keys.Right : Keys.Down);
          ProcessKey(key);
       }
       else
@@ -412,7 +412,7 @@ public class ControlList : Panel, IEnumerable
          {
             if (key == Keys.A)
             {
-               TurnAllSelected();
+               TurnAllChecked();
                return true;
             }
          }
@@ -448,7 +448,7 @@ public class ControlList : Panel, IEnumerable
             return true;
          }
 
-         if ((int) key >= (int) Keys.PageUp && (int) key <= (int) Keys.Down)
+         if (key >= Keys.PageUp && key <= Keys.Down)
          {
             if (isControl)
             {
@@ -456,92 +456,92 @@ public class ControlList : Panel, IEnumerable
                return true;
             }
 
-            int line = SelectedIndex, col = line / columns;
-            line %= columns;
+            int col = SelectedIndex, line = col / columns;
+            col %= columns;
             int maxLine = lines - 1, maxCol = columns - 1;
 
             switch (key)
             {
                case Keys.Up:
-                  if (col > 0)
-                  {
-                     col--;
-                  }
-                  else if (CanWrapUpDown)
-                  {
-                     col = maxLine;
-                     line--;
-                  }
-                  break;
-
-               case Keys.Down:
-                  if (col < maxLine)
-                  {
-                     col++;
-                  }
-                  else if (CanWrapUpDown)
-                  {
-                     col = 0;
-                     line++;
-                  }
-                  break;
-
-               case Keys.Left:
                   if (line > 0)
                   {
                      line--;
                   }
-                  else
+                  else if (CanWrapUpDown)
                   {
-                     line = maxCol;
+                     line = maxLine;
                      col--;
                   }
                   break;
 
-               case Keys.Right:
-                  if (line < maxCol)
+               case Keys.Down:
+                  if (line < maxLine)
                   {
                      line++;
                   }
-                  else
+                  else if (CanWrapUpDown)
                   {
                      line = 0;
                      col++;
                   }
                   break;
 
+               case Keys.Left:
+                  if (col > 0)
+                  {
+                     col--;
+                  }
+                  else
+                  {
+                     col = maxCol;
+                     line--;
+                  }
+                  break;
+
+               case Keys.Right:
+                  if (col < maxCol)
+                  {
+                     col++;
+                  }
+                  else
+                  {
+                     col = 0;
+                     line++;
+                  }
+                  break;
+
                case Keys.Home:
-                  line = 0;
-                  if (isControl) col = 0;
+                  col = 0;
+                  if (isControl) line = 0;
                   break;
 
                case Keys.End:
-                  line = maxCol;
-                  if (isControl) col = maxLine;
+                  col = maxCol;
+                  if (isControl) line = maxLine;
                   break;
 
                case Keys.PageUp:
-                  col = 0;
+                  line = 0;
                   break;
 
                case Keys.PageDown:
-                  col = maxLine;
+                  line = maxLine;
                   break;
             }
 
-            if (col < 0) col = 0;
             if (line < 0) line = 0;
-            if (col > maxLine) col = maxLine;
-            if (line > maxCol) line = maxCol;
-            line = col * columns + line;
-            int i2 = ControlsCount;
+            if (col < 0) col = 0;
+            if (line > maxLine) line = maxLine;
+            if (col > maxCol) col = maxCol;
+            col = line * columns + col;
+            int count = ControlsCount;
 
-            if (line >= i2)
+            if (col >= count)
             {
-               line = i2 - 1;
+               col = count - 1;
             }
 
-            SelectedIndex = line;
+            SelectedIndex = col;
             return true;
          }
       }

@@ -103,7 +103,7 @@ public class ControlListItem: Control, IComparable
 	}
 	public int CompareTo(ControlListItem that)
 	{
-		IComparable	booy = this.control as IComparable;
-		return booy == null ? 0 : booy.CompareTo(that.control);
+		IComparable	comparable = this.control as IComparable;
+		return comparable == null ? 0 : comparable.CompareTo(that.control);
 	}
 }

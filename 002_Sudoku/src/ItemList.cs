@@ -167,7 +167,7 @@ internal class ItemList : IEnumerable
 		{ SetItemType((ItemType)Enum.Parse(typeof(ItemType), type.Name)); }
 	protected void	SetItemType(ItemType itemType) 
 	{ 
-		if((byte)this.itemType == (byte)0)
+		if(this.itemType == ItemType.Undefined)
 			 this.itemType = itemType;
 		else if(this.itemType != itemType)
 			 throw new Exception(Local.GetMessage("ItemType"));
@@ -204,7 +204,7 @@ internal class ItemList : IEnumerable
 		int cnt = reader.ReadInt32();
 		if(cnt > 0)
 		{
-			SetItemType((ItemType)Enum.ToObject(typeof(ItemType), reader.ReadByte()));
+			SetItemType((ItemType)reader.ReadByte());
 			byte version = reader.ReadByte();
 			for(int ix=0; ix<cnt; ix++)
 			{

@@ -39,7 +39,7 @@ class CellsPattern: GamePattern {
 		for (int line = 0; line < 9; line++)
 			for (int column = 0; column < 9; column++) {
 				bool b = HasDigit(line, column);
-				if (!b && !negative || b && negative != false) target[line, column] = 0;
+				if (!b && !negative || b && negative) target[line, column] = 0;
 			}
 	}
 	public bool Matchs(GamePattern pattern) {

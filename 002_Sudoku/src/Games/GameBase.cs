@@ -118,12 +118,12 @@ abstract class GameBase: GameItem, IComparable {
 			}
 	}
 	public static int GetLevelCount(GameLevel level, int kind) {
-		if (level != GameLevel.Count && ((byte) level != 0 || kind != 1) && (level != GameLevel.Master || kind != 0))
+		if (level != GameLevel.Count && (level != GameLevel.Simple || kind != 1) && (level != GameLevel.Master || kind != 0))
 			return levels[(byte) level - kind] - kind;
 		return kind == 0 ? 17 : 54;
 	}
 	public static GameLevel CountLevel(int digitCount) {
-		for (int i = 0; i < levels.Length; i++) if (digitCount >= levels[i]) return (GameLevel) Enum.ToObject(typeof(GameLevel), i);
+		for (int i = 0; i < levels.Length; i++) if (digitCount >= levels[i]) return (GameLevel) i;
 		return GameLevel.Master;
 	}
 	public override bool Matchs(IGameItem item) { return Matchs(item as GameBase); }

@@ -3,7 +3,7 @@ using System;
 abstract class GamePattern: BytesSet, IComparable {
 	protected byte count;
 
-	protected GamePattern(int bytes): base(bytes) { }
+	protected GamePattern(int count): base(count) { }
 	public abstract GamePattern GetPattern();
 	public GamePattern GetPattern(byte[,] digits) { GamePattern item = GetPattern(); item.SetDigits(digits); return item; }
 	public virtual void GetDigits(byte[,] digits) { }

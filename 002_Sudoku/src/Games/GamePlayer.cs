@@ -7,7 +7,7 @@ class GamePlayer: GameItem, IComparable {
 	private string name, pass;
 	private DateTime dateSet;
 	private int totalPlayed, totalWinned, totalPrinted;
-	const int GameLevel_Count = 5;
+	const int GameLevel_Count = (int) GameLevel.Count;
 	private int[] played = new int[GameLevel_Count];
 	private int[] winned = new int[GameLevel_Count];
 	private int[] imaged = new int[GameLevel_Count];

@@ -23,8 +23,7 @@ class StartSet: GameBase, IComparable, ICloneable {
 			BestTime = SaveLoadService.LoadTimeSpan(reader);
 			Played = reader.ReadInt32();
 			Winned = reader.ReadInt32();
-			bool ret = writtenCount == 0;
-			return ret;
+			return writtenCount == 0;
 		} catch { }
 		return false;
 	}

@@ -228,7 +228,7 @@ abstract class BaseForm : Form
 			bool arrow = key >= Keys.Left && key <= Keys.Down;
 			bool move = key >= Keys.PageUp && key <= Keys.Home;
 			if (ctrl && (key >= Keys.NumPad1 && key <= Keys.NumPad9))
-			{	Common.MoveInScreen(this, (ScreenPosition)Enum.ToObject(typeof(ScreenPosition), (int)key-(int)Keys.NumPad1+1));
+			{	Common.MoveInScreen(this, (ScreenPosition)((int)key-(int)Keys.NumPad1+1));
 				return true;
 			}
 			if ((ctrl && arrow) || move)

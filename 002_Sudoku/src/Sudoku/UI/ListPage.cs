@@ -200,7 +200,6 @@ namespace Sudoku.Forms {
         protected override void OnSizeChanged(EventArgs ea) {
             base.OnSizeChanged(ea);
             if (listPlus != null && listPlus.ItemsCount > 0) {
-                Rectangle r = listPlus.TopItem.Bounds;
                 splitter.MinExtra = ClientSize.Height -
                     splitter.Height - splitter.MinSize - listPlus.TopItem.Bounds.Height * 3;
             }

@@ -14,7 +14,7 @@ namespace Sudoku.Forms {
             playersPage.Parent = this;
             setsPage.ListChanged += List_ListChanged;
             playsPage.ListChanged += List_ListChanged;
-            playersPage.ListChanged += Next_ListChanged;
+            playersPage.ListChanged += Players_ListChanged;
 
             SelectedIndex = 0;
         }
@@ -22,7 +22,7 @@ namespace Sudoku.Forms {
             syncedPage.ListIsChanged(name);
             playersPage.ListIsChanged(name);
         }
-        void Next_ListChanged(string name) {
+        void Players_ListChanged(string name) {
             setsPage.ListIsChanged(name);
             syncedPage.ListIsChanged(name);
         }

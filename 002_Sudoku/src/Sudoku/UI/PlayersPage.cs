@@ -7,7 +7,7 @@ namespace Sudoku.Forms {
     class PlayersPage : SetsPage {
         private Caption sets;
         private GamePlayer currentPlayer;
-        private ListViewItem gamePlayer;
+        private ListViewItem gamePlayerItem;
         private int checkedSets;
         public PlayersPage() {
             Name = "Players";
@@ -99,7 +99,7 @@ namespace Sudoku.Forms {
                     players.AddSubItem(lvItem, player.TotalPrinted);
                 }
                 players.SelectedObject = Game.GamePlayer;
-                gamePlayer = players.SelectedItem;
+                gamePlayerItem = players.SelectedItem;
             }
             else {
                 base.FillItems();
@@ -116,15 +116,15 @@ namespace Sudoku.Forms {
         }
 
         public void UpdatePlayer() {
-            if (gamePlayer == null)
+            if (gamePlayerItem == null)
                 return;
-            ListViewEx listView = listPlus;
-            GamePlayer player = (GamePlayer)gamePlayer.Tag;
+            ListViewEx players = listPlus;
+            GamePlayer player = (GamePlayer)gamePlayerItem.Tag;
             if (player.IsChanged) {
                 int i = 3;
-                listView.SetSubItem(gamePlayer, i++, player.TotalPlayed);
-                listView.SetSubItem(gamePlayer, i++, player.TotalWinned);
-                listView.SetSubItem(gamePlayer, i, player.TotalPrinted);
+                players.SetSubItem(gamePlayerItem, i++, player.TotalPlayed);
+                players.SetSubItem(gamePlayerItem, i++, player.TotalWinned);
+                players.SetSubItem(gamePlayerItem, i, player.TotalPrinted);
             }
         }
         public override void Selected() {
@@ -153,7 +153,7 @@ namespace Sudoku.Forms {
 
         //---------------------------------------------------
         private static Name[]
-            columns = new Name[] { (Name)"Name", (Name)"Created", (Name)"Last", (Name)"Played", (Name)"Finished", (Name)"Printed" };
+            columns = new Name[] { "Name", "Created", "Last", "Played", "Finished", "Printed" };
         private static string[] types = new string[] {
                     "String", "DateTime", "DateTime",
                     "Int32", "Int32", "Int32" };

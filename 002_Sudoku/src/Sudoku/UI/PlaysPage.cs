@@ -58,9 +58,9 @@ namespace Sudoku.Forms {
 
         //---------------------------------------------------
         private static Name[] columns = new Name[] {
-            (Name)"Saved", (Name)"Level", (Name)"Count",
-            (Name)"Written", (Name)"Total",
-            (Name)"Time", (Name)"Printed"
+            "Saved", "Level", "Count",
+            "Written", "Total",
+            "Time", "Printed"
         };
         private static string[] types = new string[] {
                     "DateTime", "String", "Int32",

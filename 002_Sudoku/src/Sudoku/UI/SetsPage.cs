@@ -71,9 +71,9 @@ namespace Sudoku.Forms {
 
         //---------------------------------------------------
         private static Name[] columns = new Name[] {
-            (Name)"Saved", (Name)"Level", (Name)"Count",
-            (Name)"Played", (Name)"Finished",
-            (Name)"BestTime", (Name)"Printed" };
+            "Saved", "Level", "Count",
+            "Played", "Finished",
+            "BestTime", "Printed" };
         private static string[] types = new string[] {
                     "DateTime", "String", "Int32",
                     "Int32", "Int32", "TimeSpan", "Int32"

@@ -50,12 +50,12 @@ namespace Sudoku.Forms {
             splitter.Dock = DockStyle.Bottom;
             splitter.Parent = this;
 
-            Control Panel2 = new Control();
-            Panel2.Dock = DockStyle.Bottom;
-            Panel2.Parent = this;
+            Control playsPanel = new Control();
+            playsPanel.Dock = DockStyle.Bottom;
+            playsPanel.Parent = this;
 
             PlaysPage.SetListView(listPlus);
-            listPlus.Parent = Panel2;
+            listPlus.Parent = playsPanel;
             listPlus.Dock = DockStyle.Fill;
 
             listPlus.CheckBoxes = true;
@@ -66,11 +66,11 @@ namespace Sudoku.Forms {
             listView.SelectedIndexChanged += ListView_SelectedIndexChanged;
 
             Caption plus = this.plus = new Caption("Plays", false);
-            plus.Parent = Panel2;
+            plus.Parent = playsPanel;
             plus.Dock = DockStyle.Top;
             plus.Image = Images.GetBitmap("Play");
             minPlusCount = 3;
-            Panel2.Height = splitter.MinSize = splitter.MinExtra = 77 + plus.Height;
+            playsPanel.Height = splitter.MinSize = splitter.MinExtra = 77 + plus.Height;
 
             listView.TabIndex = 1;
             listPlus.TabIndex = 2;

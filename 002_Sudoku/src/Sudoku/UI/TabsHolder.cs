@@ -37,8 +37,8 @@ namespace Sudoku.Forms {
         }
         public void FillData(FillPage fillPage) {
             foreach (GamePage page in TabPages) {
-                if (((int)(FillPage)Enum.Parse(typeof(FillPage), page.Name) &
-                        (int)fillPage) != 0) {
+                if (((FillPage)Enum.Parse(typeof(FillPage), page.Name) &
+                        fillPage) != 0) {
                     page.FillData();
                 }
             }
