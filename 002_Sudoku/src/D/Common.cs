@@ -247,11 +247,9 @@ static class Common {
 		length = 0;
 		if(!IsEmpty(item)) {
 			int index = item.Length - 1;
-			char c = '\0';
 			while(index >= 0) {
-				char c1 = item[index];
-				c = c1;
-				if(c1 != plus && !Char.IsDigit(c)) break;
+				char c = item[index];
+				if(c != plus && !Char.IsDigit(c)) break;
 				--index;
 			}
 			item = item.Substring(index + 1);
@@ -514,7 +512,7 @@ static class Common {
 	// Adds the extention to the file if there is no an extension.
 	public static string AddFileNameExt(string name, string ext) {
 		if(GetTrueExtension(name) != "") return name;
-		else return name = name + ext;
+		else return name + ext;
 	}
 
 	// Gets a real extension.

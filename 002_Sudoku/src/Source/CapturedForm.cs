@@ -348,8 +348,8 @@ class CapturedForm : BaseForm
 	{
 		bool old = CaptureIt;
 		CaptureIt = false;
-		bool key = base.ProcessDialogKey(keyData);
+		bool processed = base.ProcessDialogKey(keyData);
 		CaptureIt = old;
-		return key;
+		return processed;
 	}
 }

@@ -7,7 +7,7 @@ internal static class Drawing
 {
   public static Bitmap GetImage(int kind, int size, Color back, Color edge, Color draw)
   {
-    float sizeF = Convert.ToSingle(size);
+    float sizeF = size;
     float middl = sizeF / 2;
     float fiveP = middl / 4;
 

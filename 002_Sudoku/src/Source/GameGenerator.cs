@@ -146,19 +146,19 @@ internal class GameGenerator
         if (exists != null)
         {
           if (startSet == null || listNewGames.Contains(startSet))
-            startSet = GenerateGame((GamePattern)exists, mustBeSolved, true);
+            startSet = GenerateGame(exists, mustBeSolved, true);
         }
 
         if (groups != null)
         {
           if (startSet == null || listNewGames.Contains(startSet))
-            startSet = GenerateGame((GamePattern)groups, mustBeSolved, true);
+            startSet = GenerateGame(groups, mustBeSolved, true);
         }
 
         if (counts != null)
         {
           if (startSet == null || listNewGames.Contains(startSet))
-            startSet = GenerateGame((GamePattern)counts, mustBeSolved, true);
+            startSet = GenerateGame(counts, mustBeSolved, true);
         }
 
         if (startSet != null && !listNewGames.Contains(startSet))
@@ -388,8 +388,8 @@ internal class GameGenerator
     if (dynList)
       listDynam.Clear();
 
-    foreach (DigitSet digits in listDigit)
-      if (CreateMixedDigits(digits, dynList))
+    foreach (DigitSet digitSet in listDigit)
+      if (CreateMixedDigits(digitSet, dynList))
         return;
   }
 
@@ -430,7 +430,7 @@ internal class GameGenerator
 
   private void MixDigits(int mixCount)
   {
-    while ((mixCount -= 1) >= 0)
+    while (--mixCount >= 0)
     {
       SwapGroups();
       Reflection();

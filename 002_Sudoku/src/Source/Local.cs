@@ -34,7 +34,7 @@ class Local : LocalBase
 	public static string[][] Info_Items;
 	public static string[][] Menu_Items;
 
-	private static NamedStrings[] mamedStrings;
+	private static NamedStrings[] namedStrings;
 
 	public static OpenFileDialog openFileDialog;
 	public static SaveFileDialog saveFileDialog;
@@ -64,7 +64,7 @@ class Local : LocalBase
 		Menu_Items   = new string[2][] { Name_Menus, Name_Textures };
 		Name_Items   = new string[3][] { Name_ListHeaders, Name_Labels, Name_Levels };
 
-		mamedStrings = new NamedStrings[] {
+		namedStrings = new NamedStrings[] {
 			new NamedStrings("Infos", Name_Infos),
 			new NamedStrings("Menus", Name_Menus),
 			new NamedStrings("Helps", Name_Helps),
@@ -220,7 +220,7 @@ class Local : LocalBase
 
 	private static string[] GetStrings(string name)
 	{
-		foreach (NamedStrings named in mamedStrings)
+		foreach (NamedStrings named in namedStrings)
 			if (named.Name == name)
 				return named.Strings;
 		return null;

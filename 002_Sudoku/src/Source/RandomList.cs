@@ -70,7 +70,7 @@ public class RandomList : IEnumerable, IEnumerator
 	public object GetNext()
 	{
 		int index;
-		int counter = 0, round = length;
+		int counter, round;
 		for (counter = 0, round = length/2; ; counter++)
 		{	// If description:
 			// A) take random item from the range

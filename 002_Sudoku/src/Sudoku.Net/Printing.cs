@@ -456,8 +456,8 @@ internal static class PrintDigits
   //-----------------------------------------------------------------------------------
   public static bool SaveImage(bool copyImage)
     {
-    bool undone = false;
-    if(copyImage) undone = PrintToImage(null);
+    bool done = false;
+    if(copyImage) done = PrintToImage(null);
     else
       {
       SaveFileDialog sfd = (SaveFileDialog)Local.LocalizeFileDialog(false);
@@ -504,10 +504,10 @@ internal static class PrintDigits
       if(sfd.ShowDialog()==DialogResult.OK)
         {
         ImagesFolder = Path.GetDirectoryName(ImageFileName = sfd.FileName);
-        undone = PrintToImage(ImageFileName);
+        done = PrintToImage(ImageFileName);
         }
       }
-    return undone;
+    return done;
     }
   //-----------------------------------------------------------------------------------
   static bool PrintToImage(string fileName)
@@ -517,7 +517,7 @@ internal static class PrintDigits
     Bitmap bitmap = null;
     Graphics grfx = null;
     string ext;
-    bool undone = false;
+    bool done = false;
     try
       {
       bitmap = new Bitmap(gameDigits.Width, gameDigits.Height,
@@ -531,9 +531,9 @@ internal static class PrintDigits
       GetAndPrintDigits(game, grfx);
 
       #region Save or Copy -----------------------------------------------------------
-      if(fileName==null) { undone = Common.SetToClipboard(bitmap); bitmap = null; return undone; } // Mono: the clipboard keeps the bitmap, rendered when asked
+      if(fileName==null) { done = Common.SetToClipboard(bitmap); bitmap = null; return done; } // Mono: the clipboard keeps the bitmap, rendered when asked
 
-      System.Drawing.Imaging.ImageFormat stye = 
+      System.Drawing.Imaging.ImageFormat format = 
                             System.Drawing.Imaging.ImageFormat.Png;
 
       ext = Common.GetExtension(fileName);
@@ -543,14 +543,14 @@ internal static class PrintDigits
 
       switch(ext)            // Set the format to save the bitmap to the file
         {
-        case "png": stye = System.Drawing.Imaging.ImageFormat.Png;         break;
-        case "bmp": stye = System.Drawing.Imaging.ImageFormat.Bmp;         break;
-        case "gif": stye = System.Drawing.Imaging.ImageFormat.Gif;         break;
-        case "emf": stye = System.Drawing.Imaging.ImageFormat.Emf;         break;
-        case "wmf": stye = System.Drawing.Imaging.ImageFormat.Wmf;         break;
+        case "png": format = System.Drawing.Imaging.ImageFormat.Png;         break;
+        case "bmp": format = System.Drawing.Imaging.ImageFormat.Bmp;         break;
+        case "gif": format = System.Drawing.Imaging.ImageFormat.Gif;         break;
+        case "emf": format = System.Drawing.Imaging.ImageFormat.Emf;         break;
+        case "wmf": format = System.Drawing.Imaging.ImageFormat.Wmf;         break;
         case "jpg": 
-        case "jpeg":stye = System.Drawing.Imaging.ImageFormat.Jpeg;        break;
-        case "tiff":stye = System.Drawing.Imaging.ImageFormat.Tiff;        break;
+        case "jpeg":format = System.Drawing.Imaging.ImageFormat.Jpeg;        break;
+        case "tiff":format = System.Drawing.Imaging.ImageFormat.Tiff;        break;
         default:
           if(Common.IsAnExtension(ext))
             fileName = Path.Combine(Path.GetDirectoryName(fileName), name);
@@ -560,13 +560,13 @@ internal static class PrintDigits
         }
       ImageExtension = ext;
 
-      bitmap.Save(fileName, stye); 
+      bitmap.Save(fileName, format); 
       if(gamePart!=null) name = name.Replace(gamePart, "");
 
-      int index; string last = Common.LastDigits(name, '\0', out index);
-      if(UseCounter = index!=0)
+      int length; string last = Common.LastDigits(name, '\0', out length);
+      if(UseCounter = length!=0)
         SaveIndex = int.Parse(last) + 1;
-      undone = true;
+      done = true;
       #endregion ---------------------------------------------------------------------
       }
     catch(Exception exc) 
@@ -578,6 +578,6 @@ internal static class PrintDigits
       grfx = null; bitmap = null;
       }
 
-    return undone; 
+    return done; 
     }
   }
