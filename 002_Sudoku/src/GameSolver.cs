@@ -73,7 +73,7 @@ namespace Sudoku
 			do
 			{
 				solveCount = 0;
-				for (byte byDigit = 0; byDigit < 4; byDigit++)
+				for (byte method = 0; method < 4; method++)
 				{
 					if (remainedCount == 0)
 						break;
@@ -82,13 +82,13 @@ namespace Sudoku
 					byte thisSolved;
 					do
 					{
-						if (byDigit == 0)
+						if (method == 0)
 							SolveBySingleDigits();
-						if (byDigit == 1)
+						if (method == 1)
 							SolveByCurrentDigit();
-						if (byDigit == 2)
+						if (method == 2)
 							SolveByInLineColumn();
-						if (byDigit == 3)
+						if (method == 3)
 							SolveByDigitInGroup();
 
 						thisSolved = (byte)(CountInArray(solved) - lastSolved);
@@ -288,7 +288,7 @@ namespace Sudoku
 		private void SolveByInLineColumn()
 		{
 			int count;
-			int inLineColumn = 0;
+			int lineInColumn = 0;
 			int columnInLine = 0;
 			for (int line = 0; line < 9; line++)
 			{
@@ -372,7 +372,7 @@ namespace Sudoku
 								{
 									if (count == 8)
 									{
-										inLineColumn = line;
+										lineInColumn = line;
 										isFounded = true;
 										break;
 									}
@@ -382,7 +382,7 @@ namespace Sudoku
 									if (cInLine == 8 && 
 										!HasDigit(inLine, digit))
 									{
-										inLineColumn = line;
+										lineInColumn = line;
 										isFounded = true;
 										break;
 									}
@@ -393,20 +393,20 @@ namespace Sudoku
 									if (cInGroup == 8 && 
 										!HasDigit(inGroup, digit))
 									{
-										inLineColumn = line;
+										lineInColumn = line;
 										isFounded = true;
 										break;
 									}
 									if (!HasDigit(inLine | inGroup, digit))
 									{
-										inLineColumn = line;
+										lineInColumn = line;
 										found++;
 									}
 								}
 							}
 							if (isFounded || found == 1)
 							{
-								AddSolved(inLineColumn, column, digit);
+								AddSolved(lineInColumn, column, digit);
 								inColumn |= 1 << digit;
 								count++;
 							}

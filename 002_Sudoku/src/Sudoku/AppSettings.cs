@@ -299,8 +299,7 @@ internal static class AppSettings
     {
         if (IsExist(nameGet))
         {
-            object item = Common.GetField (typeof(AppSettings), nameGet);
-            Common.SetProperty(obj, nameSet, item);
+            Common.SetProperty(obj, nameSet, Common.GetField (typeof(AppSettings), nameGet));
         }
     }
 

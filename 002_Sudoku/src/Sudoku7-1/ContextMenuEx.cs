@@ -25,8 +25,6 @@ internal class ContextMenuEx : ContextMenu
         MenuItemEx.ApplyLanguage(MenuItems);
     }
 
-    /* methods below are not static now; */
-
     public MenuItemEx AddSeparator()
     {
         return Add("-");

@@ -37,10 +37,10 @@ internal static class Languages
 
     public static int EnumLanguages()
     {
-        ArrayList numberEntries = langNames;
+        ArrayList names = langNames;
         ArrayList langs = languages;
         langs.Clear();
-        numberEntries.Clear();
+        names.Clear();
 
         foreach (string path in langFiles.filePaths)
         {
@@ -49,13 +49,13 @@ internal static class Languages
             if (name != null)
             {
                 langs.Add(lang);
-                numberEntries.Add(name);
+                names.Add(name);
             }
         }
 
-        ArrayService.Sort(numberEntries, langs);
+        ArrayService.Sort(names, langs);
 
-        return numberEntries.Count;
+        return names.Count;
     }
 
     private static LangFiles langFiles;

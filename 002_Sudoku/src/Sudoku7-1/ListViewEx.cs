@@ -221,8 +221,7 @@ internal class ListViewEx : ListView
         ListViewItem lvItem = SelectedItem;
         if (lvItem != null)
         {
-            Rectangle rect = lvItem.Bounds;
-            if (rect.Top >= TopItem.Bounds.Top)
+            if (lvItem.Bounds.Top >= TopItem.Bounds.Top)
             {
                 return lvItem.Bounds.Bottom <= ClientSize.Height;
             }
@@ -246,12 +245,12 @@ internal class ListViewEx : ListView
         }
     }
 
-    public void EnsureVisible(int column, bool show)
+    public void ShowColumn(int column, bool show)
     {
         ColumnHeader header = Columns[column];
         bool state = (header.Width != 0);
 
-        if ((state && !show) || (!state && (show != false)))
+        if ((state && !show) || (!state && show))
         {
             header.Width = (show) ? minWidths[column] : 0;
         }

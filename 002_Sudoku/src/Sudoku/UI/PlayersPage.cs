@@ -111,7 +111,7 @@ namespace Sudoku.Forms {
             base.OnVisibleChanged(ea);
             if (Visible) {
                 UpdatePlayer();
-                listPlus.EnsureVisible(5, AppSettings.PrintedGames);
+                listPlus.ShowColumn(5, AppSettings.PrintedGames);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Sudoku.Forms {
                 if (IsToAddItem(game))
                     AddItem(game, listView);
             }
-            listView.EnsureVisible(6, AppSettings.PrintedCount);
+            listView.ShowColumn(6, AppSettings.PrintedCount);
         }
         protected virtual bool IsToAddItem(GameBase game) {
             return GetGameForm.IsToAddItem(game) && game.Written == 0;
@@ -52,7 +52,7 @@ namespace Sudoku.Forms {
             base.OnVisibleChanged(ea);
             if (Visible) {
                 UpdateItem(listView.SelectedItem);
-                listView.EnsureVisible(6, AppSettings.PrintedCount);
+                listView.ShowColumn(6, AppSettings.PrintedCount);
             }
         }
         protected override void UpdateItem(ListViewItem lvItem) {

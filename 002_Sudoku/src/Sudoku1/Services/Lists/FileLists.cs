@@ -10,12 +10,12 @@ namespace Sudoku
 		protected ArrayList folderFilePaths = new ArrayList();
 		protected FolderFileList(string subFolder, string searchPattern)
 		{
-			string[] folderNames = Directory.GetDirectories(
+			string[] folderPaths = Directory.GetDirectories(
 				Paths.GetFolderFor(subFolder, true));
-			System.Array.Sort(folderNames);
-			foreach (string folderName2 in folderNames)
+			System.Array.Sort(folderPaths);
+			foreach (string folderPath in folderPaths)
 			{
-				string folderName = Path.GetFileName(folderName2);
+				string folderName = Path.GetFileName(folderPath);
 				string[] filePaths = Paths.GetFilePaths(
 					Path.Combine(subFolder, folderName),
 					searchPattern, true);
@@ -66,9 +66,9 @@ namespace Sudoku
 			for (index = 0; index < progNames.Length; index++)
 			{
 				string file = progNames[index];
-				int t = ArrayService.FindIgnoreCase(userNames, file);
+				int userIndex = ArrayService.FindIgnoreCase(userNames, file);
 				fileNames.Add(file);
-				filePaths.Add(t < 0 ? programFiles[index] : userFiles[t]);
+				filePaths.Add(userIndex < 0 ? programFiles[index] : userFiles[userIndex]);
 			}
 			for (index = 0; index < userNames.Length; index++)
 			{
