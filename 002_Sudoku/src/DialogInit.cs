@@ -22,8 +22,7 @@ ButtonService.TotalWidth=0;
 ArrayList buttons=new ArrayList();
 int top,left;
 string text;
-Size size=form.ClientSize;
-top=size.Height;
+top=form.ClientSize.Height;
 left=form.ClientSize.Width;
 for(current=1;current>=0;current--)
 {

@@ -15,12 +15,12 @@ class ImageButton: SelfButton
 			Rectangle rect = ClientRectangle;
 			int wi = bmp.Width;
 			int hi = bmp.Height;
-			int di = rect.Width-wi;
-			int dji = rect.Height-hi;
-			int ai = di/2;
-			if (di%2 != 0) ai++;
-			int bi = dji/2;
-			if (dji%2 != 0) bi++;
+			int dwi = rect.Width-wi;
+			int dhi = rect.Height-hi;
+			int ai = dwi/2;
+			if (dwi%2 != 0) ai++;
+			int bi = dhi/2;
+			if (dhi%2 != 0) bi++;
 			if (enabled && mouseOver && !mouseDown && (!pushed || ImageIndex == 0))
 			{
 				if (!borderIsDrawn)

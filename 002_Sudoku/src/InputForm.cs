@@ -11,7 +11,7 @@ internal class InputForm : ExtendedForm
    {
       Name = "FindGame";
 
-      Label loading = new Label();
+      Label idLabel = new Label();
       TextBox textItem = new TextBox();
       Button cancel = new Button();
       Button ok = new Button();
@@ -22,22 +22,22 @@ internal class InputForm : ExtendedForm
       FormBorderStyle = FormBorderStyle.SizableToolWindow;
       this.Font = Fonts.GetFont("FindGameFont", "Arial", 9f);
 
-      int aa = this.FontHeight;
-      int top34 = aa / 2;
-      int sideSpace = aa + top34;
+      int fontHeight = this.FontHeight;
+      int halfHeight = fontHeight / 2;
+      int sideSpace = fontHeight + halfHeight;
       int clientWidth = ClientSize.Width - sideSpace;
 
-      loading.Parent = this;
-      loading.TextAlign = ContentAlignment.MiddleLeft;
-      loading.Top = sideSpace;
-      loading.Left = sideSpace;
-      Local.ApplyName(loading, "GameID");
-      loading.Width = Common.GetStringWidth(loading) + 4;
-      loading.Height = textItem.Height;
+      idLabel.Parent = this;
+      idLabel.TextAlign = ContentAlignment.MiddleLeft;
+      idLabel.Top = sideSpace;
+      idLabel.Left = sideSpace;
+      Local.ApplyName(idLabel, "GameID");
+      idLabel.Width = Common.GetStringWidth(idLabel) + 4;
+      idLabel.Height = textItem.Height;
 
       textItem.Parent = this;
       textItem.Top = sideSpace;
-      textItem.Left = loading.Right;
+      textItem.Left = idLabel.Right;
       textItem.Width = clientWidth - textItem.Left;
       textItem.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
@@ -48,8 +48,8 @@ internal class InputForm : ExtendedForm
 
       cancel.Height = ok.Height = sideSpace;
       cancel.Left = (clientWidth - cancel.Width);
-      ok.Left = cancel.Left - ok.Width - top34;
-      cancel.Top = ok.Top = textItem.Bottom + aa; // allow for border
+      ok.Left = cancel.Left - ok.Width - halfHeight;
+      cancel.Top = ok.Top = textItem.Bottom + fontHeight; // allow for border
 
       cancel.FlatStyle = ok.FlatStyle = CommonStyles.ButtonStyle;
       cancel.Anchor = ok.Anchor = AnchorStyles.Right | AnchorStyles.Top;

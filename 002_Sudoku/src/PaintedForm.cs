@@ -61,8 +61,7 @@ class PaintedForm: BrushedForm
 		Graphics	grfx = pea.Graphics;
 		Pen	pen;
 
-		Size size = ClientSize;
-		int	hcl = size.Height-1;
+		int	hcl = ClientSize.Height-1;
 		int	wcl = ClientSize.Width-1;
 		pen = new Pen(ControlGray);
 		grfx.DrawLine(pen, 0, 0, wcl, 0);
@@ -101,15 +100,15 @@ class PaintedForm: BrushedForm
 
 		rectText = ClientRectangle;
 
-		Font fontTorRoman = Fonts.GetFont("GameTitleFont", "Comic Sans MS", 12);
+		Font titleFont = Fonts.GetFont("GameTitleFont", "Comic Sans MS", 12);
 
 		rectText.Inflate(-2, -2);
 		rectText.Height = topSize;
-		grfx.DrawString(word, fontTorRoman, dark, rectText, sf);
+		grfx.DrawString(word, titleFont, dark, rectText, sf);
 		rectText.Offset(2, 2);
-		grfx.DrawString(word, fontTorRoman, lite, rectText, sf);
+		grfx.DrawString(word, titleFont, lite, rectText, sf);
 		rectText.Offset(-1, -1);
-		grfx.DrawString(word, fontTorRoman, back, rectText, sf);
+		grfx.DrawString(word, titleFont, back, rectText, sf);
 		rectText.Height += 1;
 
 		dark.Dispose();

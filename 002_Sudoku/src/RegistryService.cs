@@ -12,18 +12,18 @@ Path.Combine(@"Example Software",appName)));
 public static void SetString(
 string name,string data)
 {
-RegistryKey close=GetApplicationKey("Sudoku Game");
+RegistryKey key=GetApplicationKey("Sudoku Game");
 if(data!=null)
-close.SetValue(name,data);
-else if(close.GetValue(name)!=null)
-close.DeleteValue(name);
-close.Close();
+key.SetValue(name,data);
+else if(key.GetValue(name)!=null)
+key.DeleteValue(name);
+key.Close();
 }
 public static string GetString(string name)
 {
-RegistryKey close=GetApplicationKey("Sudoku Game");
-Object key=close.GetValue(name);
-close.Close();
-return key as string;
+RegistryKey key=GetApplicationKey("Sudoku Game");
+Object value=key.GetValue(name);
+key.Close();
+return value as string;
 }
 }

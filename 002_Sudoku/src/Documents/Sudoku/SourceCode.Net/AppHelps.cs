@@ -56,19 +56,19 @@ internal class HelpAbout : EscapeForm
     int height = size.Height;
 
     Control.ControlCollection cs = Controls;
-    Control ctGroup = cs[2];
+    Control ctButtons = cs[2];
     Control ctInfo = cs[0];
     Control ctText = cs[1];
 
     ctInfo.Top = delta;
-    ctInfo.Left = ctText.Left = ctGroup.Left = delta;
+    ctInfo.Left = ctText.Left = ctButtons.Left = delta;
     ctInfo.Height = 102;
-    ctInfo.Width = ctText.Width = ctGroup.Width = width - delta*2;
+    ctInfo.Width = ctText.Width = ctButtons.Width = width - delta*2;
 
-    ctGroup.Top = height - delta - ctGroup.Height;
+    ctButtons.Top = height - delta - ctButtons.Height;
 
     ctText.Top = ctInfo.Bottom;
-    ctText.Height = ctGroup.Top - hgap - ctText.Top;
+    ctText.Height = ctButtons.Top - hgap - ctText.Top;
     }
   //-----------------------------------------------------------------------------------
   public void ApplyLanguage()
