@@ -19,7 +19,7 @@ internal static partial class DigitsService
 		return digits;
 	}
 
-	public static int For(int line, int column)
+	public static int CellIndex(int line, int column)
 	{
 		return line * 9 + column;
 	}

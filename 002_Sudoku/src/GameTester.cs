@@ -219,7 +219,7 @@ internal class GameTester
 
   private byte GetPos(int line, int column)
   {
-    return (byte)(DigitsService.For(line, column) + 1);
+    return (byte)(DigitsService.CellIndex(line, column) + 1);
   }
 
   private void ClearPairs()

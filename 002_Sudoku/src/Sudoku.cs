@@ -37,14 +37,13 @@ internal class ShowDigits : DigitsHolder, IComparable {
         
     private int GetDigitSum() {
         int sum = 0;
-        byte num;
         byte[,] source = digits;
         int upperBounds1 = source.GetUpperBound(0);
         int upperBounds2 = source.GetUpperBound(1);
         for (int line = source.GetLowerBound(0); line <= upperBounds1; line++)
             for (int column = source.GetLowerBound(1); column <= upperBounds2; column++)
                 // Digit In Lower 4 Bits
-                sum += (num = source[line,column]) & 0x0f;
+                sum += source[line,column] & DigitMask;
         return sum;
     }
 }
@@ -76,7 +75,7 @@ internal class GameDigits : DigitsHolder {
         lineGroup = 3;
         columnGroup = 3;
         setCurrent = false;
-        proposed = new byte[9, 18];
+        proposed = new byte[9, N];
         if (game) {
             MoveToNext = true;
             bothColor = Color.Red;
@@ -156,11 +155,11 @@ internal class GameDigits : DigitsHolder {
 
     protected override bool HasDigitState(int line, int column) {
         int state = GetDigitState(line, column);
-        return (inPreset && state == 0) || (!inPreset && state == 1);
+        return (inPreset && state == StatePreset) || (!inPreset && state == StateWritten);
     }
 
     protected override bool IsWritten(int line, int column) {
-        return (ShowWritten && GetDigitState(line, column) == 1);
+        return (ShowWritten && GetDigitState(line, column) == StateWritten);
     }
 
     // has empty cell
@@ -340,7 +339,7 @@ internal class GameDigits : DigitsHolder {
     private void AfterChanged(byte prev, int line, int column, 
                               int digit, int undoKind) {
         int current = DigitsHolder.GetCurrent();
-        if (current == (prev & 0x0f) || current == digit)
+        if (current == (prev & DigitMask) || current == digit)
             SetSelected(current);
         RefreshCell(line, column);
         SetDigitsCounts();
@@ -463,7 +462,7 @@ internal class GameDigits : DigitsHolder {
             return;
         }
         LastTime = DateTime.Now;
-        int k, count = 18;
+        int k, count = N;
         digit--;
         byte[,] _proposed = proposed;
         for (k = 0; k < count; k++)
@@ -484,7 +483,7 @@ internal class GameDigits : DigitsHolder {
     }
 
     protected bool CanAcceptProposed(int digit) {
-        for (int k = 0; k < 18; k++) {
+        for (int k = 0; k < N; k++) {
             byte data = proposed[digit-1, k];
             if (data != 0) {
                 int line = ProposedLine(data);
@@ -522,7 +521,7 @@ internal class GameDigits : DigitsHolder {
 
     public int AcceptProposed(int digit, bool undoWithPrev) {
         int cnt = 0;
-        for (int k = 0; k < 18; k++) {
+        for (int k = 0; k < N; k++) {
             byte data = proposed[digit-1, k];
             if (data != 0 && FromCurrentGroup(data)) { 
                 int line = ProposedLine(data);
@@ -530,7 +529,7 @@ internal class GameDigits : DigitsHolder {
                 if (CanAcceptProposed(line, column, digit)) {
                     cnt++;
                     SetDigit(line, column, digit);
-                    SetDigitState(line, column, 1);
+                    SetDigitState(line, column, StateWritten);
                     AfterChanged(0, line, column, digit, undoWithPrev ? 1 : 0);
                     undoWithPrev = true;
                 }
@@ -571,7 +570,7 @@ internal class GameDigits : DigitsHolder {
     public void ClearPropose(int digit, int line, int column) {
         byte[,] _proposed = proposed;
         digit--;
-        for(int k = 0; k < 18; k++)
+        for(int k = 0; k < N; k++)
             if (MatchProposed(_proposed[digit, k], line, column)) {
                 SetProposed(digit, k, 0); 
                 RefreshCell(line, column); 
@@ -582,7 +581,7 @@ internal class GameDigits : DigitsHolder {
     public void ClearAllProposed(int digit) {
         byte[,] _proposed = proposed;
         digit--;
-        for(int k = 0; k < 18; k++) { 
+        for(int k = 0; k < N; k++) { 
             byte data = _proposed[digit, k];
             if (data != 0 && FromCurrentGroup(data)) {
                 SetProposed(digit, k, 0);
@@ -699,15 +698,15 @@ internal class GameDigits : DigitsHolder {
         return false;
     }   // forProposed is used for hiding 
 
-    public void PlaceInSet(int x1, int x2, int y1, int y2, int digit) {
+    public void PlaceInSet(int lineBeg, int lineEnd, int columnBeg, int columnEnd, int digit) {
         int freeCount = 0;
         ArrayList freePointList = new ArrayList();
-        for (int column = x1; column <= x2; column++)
-            for (int line = y1; line <= y2; line++)
-                if (!HasDigit(column, line)) {
+        for (int line = lineBeg; line <= lineEnd; line++)
+            for (int column = columnBeg; column <= columnEnd; column++)
+                if (!HasDigit(line, column)) {
                     freeCount++;
-                    if (!HasDigit(column, line, digit))
-                        freePointList.Add(new Point(column, line));
+                    if (!HasDigit(line, column, digit))
+                        freePointList.Add(new Point(line, column));
                 }
         if (freePointList.Count > 0) {
             if (!freePointList.Contains(new Point(currentLine, currentColumn))) {
@@ -749,7 +748,7 @@ internal class GameDigits : DigitsHolder {
                      !HasDigit(line, column, digit)) {
                 byte prev = digits[line, column];
                 SetDigit(line, column, digit);
-                SetDigitState(line, column, inPreset ? 0 : 1);
+                SetDigitState(line, column, inPreset ? StatePreset : StateWritten);
                 if (setCurrent)
                     DigitsHolder.SetCurrent(digit);
                 AfterChanged(prev, line, column, digit, 0);
@@ -807,7 +806,7 @@ internal class GameDigits : DigitsHolder {
                 SetItem(item, out prev, out digit, out line, out column, out withPrev);
                 digits[line, column] = prev;
                 SetRedo(item);
-                AfterChanged(prev, line, column, digit & 0x0f, -1);
+                AfterChanged(prev, line, column, digit & DigitMask, -1);
             }while(withPrev && CanUndo);
         }
     }
@@ -822,7 +821,7 @@ internal class GameDigits : DigitsHolder {
                 SetItem(item, out prev, out digit, out line, out column, out withPrev);
                 digits[line, column] = digit;
                 undo.Push(item);
-                AfterChanged(prev, line, column, digit & 0x0f, -1);
+                AfterChanged(prev, line, column, digit & DigitMask, -1);
                 if (!CanRedo)
                     break;
                 item = (uint)redo.Peek();

@@ -31,7 +31,7 @@ class CellsPattern: GamePattern {
 			}
 	}
 	public bool HasDigit(int line, int column) {
-		int i = DigitsService.For(line, column); return ((bytes[i / 8] & (1 << i % 8)) != 0);
+		int i = DigitsService.CellIndex(line, column); return ((bytes[i / 8] & (1 << i % 8)) != 0);
 	}
 	public void MaskDigits(byte[,] source, byte[,] target) { MaskDigits(source, target, false); }
 	public void MaskDigits(byte[,] source, byte[,] target, bool negative) {

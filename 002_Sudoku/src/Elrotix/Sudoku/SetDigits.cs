@@ -168,7 +168,7 @@ abstract class SetDigits
   static void TestShowDigitsCount( bool ifShow )
   {
     bool show = ShowDigitsCount;
-    if ( show != isShown || ifShow && show != false )
+    if ( show != isShown || ifShow && show )
     {
       if ( isShown = show )
         SetDigitsCounts();

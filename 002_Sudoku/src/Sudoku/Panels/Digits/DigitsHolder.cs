@@ -469,7 +469,7 @@ class DigitsHolder : BaseControl
       Font font = digitFont == null ? Fonts.GetFont("GameDigitFont", "Arial", 16) : digitFont;
       float defSize = Convert.ToSingle(Math.Round(
                       AppSettings.CellsFontPart * font.Size * cellHeight / font.Height, 2));
-      return Fonts.GetFont(font.Name, digitFont == null && defSize < font.Size ? (float)font.Size : defSize, font.Style);
+      return Fonts.GetFont(font.Name, digitFont == null && defSize < font.Size ? font.Size : defSize, font.Style);
     }
     set
     {
@@ -484,7 +484,7 @@ class DigitsHolder : BaseControl
       Font font = proposedFont == null ? Fonts.GetFont("GameKeepFont", "Arial", 8) : proposedFont;
       float defSize = Convert.ToSingle(Math.Round(
                       AppSettings.KeepDigitPart * AppSettings.CellsFontPart * font.Size * cellHeight / font.Height, 2));
-      return Fonts.GetFont(font.Name, proposedFont == null && defSize < font.Size ? (float)font.Size : defSize, font.Style);
+      return Fonts.GetFont(font.Name, proposedFont == null && defSize < font.Size ? font.Size : defSize, font.Style);
     }
     set
     {
@@ -795,7 +795,7 @@ class DigitsHolder : BaseControl
         bool flag = showOnlyDigits ||
           (this == oneHolder && (lineBigger && line == 1 || !lineBigger && column == 1)) ||
           (this == allHolder && (lineBigger && column == 1 || !lineBigger && line == 1));
-        char ch = digit >= 10 ? 'X' : flag ? (char)(StateMask + digit) : GameSymbols[digit - 1];
+        char ch = digit >= 10 ? 'X' : flag ? (char)('0' + digit) : GameSymbols[digit - 1];
         grfx.DrawString(new string(ch, 1), font, brush, rect, format);
         format.Dispose();
       }
@@ -1052,7 +1052,7 @@ class DigitsHolder : BaseControl
 
   public static bool ReturnFocus()
   {
-    Control target = lastFocus != null ? (Control)lastFocus : (Control)gameHolder;
+    Control target = lastFocus != null ? lastFocus : gameHolder;
     bool result = target.Focus();
     target.Select();
     return result;
@@ -1086,7 +1086,7 @@ class DigitsHolder : BaseControl
     if (!Common.IsShift)
       ProcessDigit(n + 1);
     else
-      ((GameDigits)gameHolder).ProposeDigit(n + 1);
+      gameHolder.ProposeDigit(n + 1);
     return true;
   }
 
@@ -1106,7 +1106,6 @@ class DigitsHolder : BaseControl
     bool processControl = shift && !alt && !ctrl && isArrow && this != allHolder;
     bool arrowPage = ctrl && !shift && !alt && isPageOrHome;
     bool borders = arrowPage || noModifiers && (isArrow || isPageOrHome);
-    bool numbers = isAlpha || isDigit;
 
     // ---- nothing to process in this control
     if (!noModifiers && !isAlpha && !isDigit && !borders && !arrowPage && !processControl)
@@ -1565,7 +1564,7 @@ class DigitsHolder : BaseControl
 
   protected byte MakeByte(int line, int column, bool flag)
   {
-    return (byte)((DigitsService.For(line, column) | (flag ? 1 << 7 : 0)) + 1);
+    return (byte)((DigitsService.CellIndex(line, column) | (flag ? 1 << 7 : 0)) + 1);
   }
 
   protected int GetByteLine(byte data)
@@ -1620,19 +1619,19 @@ class DigitsHolder : BaseControl
     int count = 0;
     if (proposed != null)
     {
-      for (int squ = 0; squ < 9; squ++)
+      for (int digit = 0; digit < 9; digit++)
         for (int ind = 0; ind < N; ind++)
-          if (MatchProposed(proposed[squ, ind], line, column, second, both))
+          if (MatchProposed(proposed[digit, ind], line, column, second, both))
             ++count;
     }
     if (count == 0) return null;
 
     byte[] result = new byte[count];
     int index = 0;
-    for (int squ = 0; squ < 9; squ++)
+    for (int digit = 0; digit < 9; digit++)
       for (int ind = 0; ind < N; ind++)
-        if (MatchProposed(proposed[squ, ind], line, column, second, both))
-          result[index++] = (byte)(squ + 1);
+        if (MatchProposed(proposed[digit, ind], line, column, second, both))
+          result[index++] = (byte)(digit + 1);
 
     return result;
   }
