@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Threading;
 using System.Collections;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
